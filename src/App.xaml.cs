@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using Plugin.InAppBilling;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamvvm;
@@ -1316,7 +1315,7 @@ namespace rentazo
 
         void OnClickTeams()
         {
-
+            MainPage.Navigation.PushAsync(new TeamsPage { BindingContext = this });
         }
 
         public async void OnClickAddTeam()

@@ -1,4 +1,3 @@
-using System.Xml.XPath;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

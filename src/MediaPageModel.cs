@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Android.Graphics;
 using Android.Media;
 using Android.Provider;
-using FFImageLoading.Helpers;
 using Xamarin.Forms;
 using Xamvvm;
 

@@ -28,7 +28,7 @@ namespace rentazo
                 // A missing file leaves the grid empty rather than showing an error.
                 if (File.Exists(path))
                 {
-                    if (arg.Type == Media.MediaType.Photo)
+                    if (arg.Type == MediaType.Picture)
                     {
                         // Spans all four columns of the one-row grid.
                         mediaGrid.Children.Add(new ZoomImage(mediaID, this, path), 0, 4, 0, 1);

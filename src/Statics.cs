@@ -1,5 +1,4 @@
 using FFImageLoading;
-using Plugin.InAppBilling;
 using Xamarin.Forms;
 using Java.IO;
 

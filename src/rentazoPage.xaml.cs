@@ -3,7 +3,7 @@ using Amazon.SimpleEmail.Model;
 using rentazo.Droid;
 using System;
 using Xamarin.Forms;
-using DataManager;
+using rentazo.DataManager;
 using Xamarin.Forms.Internals;
 using System.Collections.Generic;
 
@@ -357,7 +357,7 @@ namespace rentazo
 			{
 				switch (item.Type)
 				{
-					case Media.MediaType.Picture:
+					case MediaType.Picture:
 						picCount++;
 						break;
 					default:
@@ -731,7 +731,7 @@ namespace rentazo
 								// SetMediaTile counts non-pictures as videos.
 								string filepicture = $"norrotec_{item.ID}.jpg";
 								string filevideo = $"norrotec_{item.ID}.mp4";
-								MainActivity.Instance.SaveMedia((item.Type == Media.MediaType.Picture) ? filepicture : filevideo);
+								MainActivity.Instance.SaveMedia((item.Type == MediaType.Picture) ? filepicture : filevideo);
 							}
 							MediaDataManager.DeleteMedia(item);
 						}
