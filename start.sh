@@ -16,5 +16,6 @@ if [ -z "$port" ] || ! curl -s -o /dev/null "http://127.0.0.1:$port/"; then
   curl -s -X PUT "http://127.0.0.1:$port/mybjjnotes" >/dev/null
   echo "$port" >"$device/s3.port"
 fi
-export RENTAZO_S3_URL="http://127.0.0.1:$port" HOME="$device/home"
+# .NET reads the Personal folder from XDG_DOCUMENTS_DIR on Linux: the app keeps its files in $HOME.
+export RENTAZO_S3_URL="http://127.0.0.1:$port" HOME="$device/home" XDG_DOCUMENTS_DIR="$device/home"
 exec dotnet stubs/Launcher/bin/Debug/net10.0/Launcher.dll

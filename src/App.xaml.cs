@@ -127,6 +127,8 @@ namespace rentazo
 
             InitCommands();
 
+            DeleteMessages.Subscribe(this);
+
             DLToolkit.Forms.Controls.FlowListView.Init();
 
             // The Xamvvm factory is registered before any page is created.

@@ -30,7 +30,7 @@ namespace rentazo
 
                 // Only the first match that parses as a URI becomes the link; later matches are
                 // ignored.
-                foreach (Match m in match)
+                foreach (System.Text.RegularExpressions.Match m in match)
                 {
                     if (IsValidUri(m.Value, out Uri validUri))
                     {
