@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xamarin.Forms;
 
 namespace rentazo
@@ -173,6 +174,12 @@ namespace rentazo
             }
 
             isEditMode = isEdit;
+
+            // A new entry starts in edit mode without the tap that adds Done (App.OnClickAddX).
+            if (isEditMode && !ToolbarItems.Any(toolbarItem => toolbarItem.Text == "Done"))
+            {
+                ((App)Application.Current).AddDoneButton(this);
+            }
 
             foreach (View field in fields)
             {

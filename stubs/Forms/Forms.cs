@@ -111,7 +111,7 @@ namespace Xamarin.Forms
                         text = string.IsNullOrEmpty(search.Text) ? search.Placeholder ?? "" : search.Text;
                         break;
                     case Picker picker:
-                        text = picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : picker.Title ?? "";
+                        text = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : picker.Title ?? "";
                         break;
                     case DatePicker date:
                         text = date.Date.ToString(date.Format ?? "d");

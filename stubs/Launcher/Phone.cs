@@ -53,7 +53,7 @@ namespace Stubs
                 .First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             UiThread.Post(() =>
             {
-                Activity = (FormsAppCompatActivity)System.Activator.CreateInstance(type);
+                Activity = (FormsAppCompatActivity)Activator.CreateInstance(type);
                 var onCreate = type.GetMethod("OnCreate", BindingFlags.Instance | BindingFlags.NonPublic, new[] { typeof(Android.OS.Bundle) });
                 ((Action<Android.OS.Bundle>)onCreate.CreateDelegate(typeof(Action<Android.OS.Bundle>), Activity))(null);
             });
@@ -89,7 +89,7 @@ namespace Stubs
             }
         }
 
-        /// <summary>A button, a view with a tap gesture (or inside one), a text field (focuses it), a list row (NAME#ROW) or a toolbar item by its text or icon.</summary>
+        /// <summary>A button, a view with a tap gesture (or inside one), a text field or picker (focuses it), a list row (NAME#ROW) or a toolbar item by its text or icon.</summary>
         public string Tap(string target) => Act(() =>
         {
             var hash = target.LastIndexOf('#');
@@ -184,16 +184,16 @@ namespace Stubs
             if (!DialogButtons(dialog).Contains(button))
                 throw new Refusal($"the dialog has no button '{button}'");
             return new Action[] { () => Activity.Answer(button) };
-        });
+        }, true);
 
         /// <summary>The hardware back button.</summary>
-        public string Back() => Act(() => new Action[] { Activity.OnBackPressed });
+        public string Back() => Act(() => new Action[] { Activity.OnBackPressed }, true);
 
         public string Theme(string theme) => Act(() =>
         {
             var requested = theme == "dark" ? OSAppTheme.Dark : theme == "light" ? OSAppTheme.Light : throw new Refusal("theme dark|light");
             return new Action[] { () => Activity.OnDeviceThemeChanged(requested) };
-        });
+        }, true);
 
         public string Wait(double seconds)
         {
@@ -203,7 +203,19 @@ namespace Stubs
         }
 
         /// <summary>The top page: type and title, toolbar, one line per named element (list rows by index), a pending dialog.</summary>
-        public string Screen() => Read(() =>
+        public string Screen()
+        {
+            try
+            {
+                return Read(Describe);
+            }
+            catch (Exception e)
+            {
+                return "! the screen cannot be read: " + (e.InnerException ?? e).Message;
+            }
+        }
+
+        string Describe()
         {
             var page = Activity?.TopPage;
             if (page == null)
@@ -225,13 +237,14 @@ namespace Stubs
                 lines.Add(head + " " + string.Join(" ", DialogButtons(dialog).Select(button => "[" + button + "]")));
             }
             return string.Join("\n", lines);
-        });
+        }
 
         /// <summary>
         /// Looks the command's element up and checks it on the main thread, then performs its steps
         /// as the user would, one after another once the app has settled; then shows the screen.
+        /// While a dialog is open only its answer (or back) reaches the app.
         /// </summary>
-        string Act(Func<Action[]> prepare)
+        string Act(Func<Action[]> prepare, bool dialogAnswer = false)
         {
             Action[] steps = null;
             string refusal = null;
@@ -239,7 +252,11 @@ namespace Stubs
             {
                 try
                 {
-                    steps = Activity != null ? prepare() : throw new Refusal("the phone is not started");
+                    if (Activity == null)
+                        throw new Refusal("the phone is not started");
+                    if (!dialogAnswer && Activity.Dialogs.Count > 0)
+                        throw new Refusal("a dialog is open: choose a button or go back");
+                    steps = prepare();
                 }
                 catch (Exception e)
                 {
@@ -273,8 +290,11 @@ namespace Stubs
                     return button.SendClicked;
                 case ImageButton button:
                     return ((IButtonController)button).SendClicked;
-                case InputView input:
-                    return () => input.Focus();
+                case InputView _:
+                case Picker _:
+                case DatePicker _:
+                case TimePicker _:
+                    return () => ((VisualElement)element).Focus();
             }
             var view = Ancestors(element).OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
                 ?? throw new Refusal(name + " is not tappable");
