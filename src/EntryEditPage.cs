@@ -170,15 +170,15 @@ namespace rentazo
             if (!Save())
             {
                 MessagingCenter.Send<Page, bool>(this, "SetMainEditMode", true);
+                AddDoneButton();
                 return;
             }
 
             isEditMode = isEdit;
 
-            // A new entry starts in edit mode without the tap that adds Done (App.OnClickAddX).
-            if (isEditMode && !ToolbarItems.Any(toolbarItem => toolbarItem.Text == "Done"))
+            if (isEditMode)
             {
-                ((App)Application.Current).AddDoneButton(this);
+                AddDoneButton();
             }
 
             foreach (View field in fields)
@@ -202,6 +202,18 @@ namespace rentazo
             if (isNavigationMode)
             {
                 Application.Current.MainPage.Navigation.PopAsync();
+            }
+        }
+
+        /// <summary>
+        /// A new entry starts in edit mode without the tap that adds Done (App.OnClickAddX), and an
+        /// entry that cannot be saved stays in edit mode after Done removed itself.
+        /// </summary>
+        void AddDoneButton()
+        {
+            if (!ToolbarItems.Any(toolbarItem => toolbarItem.Text == "Done"))
+            {
+                ((App)Application.Current).AddDoneButton(this);
             }
         }
 

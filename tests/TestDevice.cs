@@ -1,0 +1,165 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using rentazo.DataManager;
+using Stubs;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace rentazo.Tests
+{
+    /// <summary>
+    /// One S3 stand-in (moto_server) and one device data folder for the whole run, and a phone
+    /// that starts the app for each test as a new app process would (the app's statics start
+    /// over). The app keeps its folder in statics, so a new device is the same folder emptied.
+    /// </summary>
+    public static class TestDevice
+    {
+        static readonly string home;
+
+        static TestDevice()
+        {
+            var listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var moto = Process.Start(new ProcessStartInfo("moto_server", $"-H 127.0.0.1 -p {port}")
+                { RedirectStandardOutput = true, RedirectStandardError = true });
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => moto.Kill();
+            var url = $"http://127.0.0.1:{port}";
+            using (var http = new HttpClient())
+            {
+                for (var i = 0; ; i++)
+                {
+                    try
+                    {
+                        http.PutAsync(url + "/mybjjnotes", null).Result.EnsureSuccessStatusCode();
+                        break;
+                    }
+                    catch (Exception) when (i < 100)
+                    {
+                        Thread.Sleep(200);
+                    }
+                }
+            }
+            home = Path.Combine(Directory.CreateTempSubdirectory("rentazo-device").FullName, "home");
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("RENTAZO_S3_URL", url);
+            Environment.SetEnvironmentVariable("HOME", home);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
+        }
+
+        public static string Home => home;
+
+        /// <summary>Starts the app and waits out the splash page; newDevice empties the data folder first.</summary>
+        public static Phone Start(bool newDevice = true)
+        {
+            if (newDevice)
+            {
+                foreach (var file in Directory.GetFiles(home))
+                    File.Delete(file);
+            }
+            NewProcess();
+            var phone = new Phone();
+            phone.Start();
+            phone.Wait(3);
+            return phone;
+        }
+
+        /// <summary>What a new process of the app starts with.</summary>
+        static void NewProcess()
+        {
+            UiThread.WaitIdle();
+            UiThread.Invoke(() =>
+            {
+                typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+                Constants.USER_FOLDER = "";
+                Constants.SPLASH_APPEAR_COUNTER = 0;
+                LoginManager.Reset();
+                SyncManager.ResetDownloadsCompleted();
+                SyncManager.ClearOfflineFiles();
+                TechniqueDataManager.Techniques.Clear();
+                RollDataManager.Rolls.Clear();
+                RollSubmissionDataManager.RollSubmissions.Clear();
+                BeltDataManager.ListItems.Clear();
+                SeminarDataManager.Seminars.Clear();
+                TournamentDataManager.Tournaments.Clear();
+                MatchDataManager.ListItems.Clear();
+                NoteDataManager.Notes.Clear();
+                TeamDataManager.ListItems.Clear();
+                TeamMemberDataManager.ListItems.Clear();
+                AttendanceDataManager.ListItems.Clear();
+                BeltPromotionDataManager.ListItems.Clear();
+                MediaDataManager.Medias.Clear();
+                MediaDataManager.ResetActiveObjectsAndFilters();
+                SettingsDataManager.UpdateSettings(new Settings(), false);
+            });
+            lock (UiThread.Errors)
+                UiThread.Errors.Clear();
+            lock (DeviceLog.Lines)
+                DeviceLog.Lines.Clear();
+        }
+
+        public static string NewUser() => "u" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        /// <summary>Waits (up to 15 s) until the screen holds text, and returns the screen.</summary>
+        public static string WaitFor(this Phone phone, string text)
+        {
+            var screen = phone.Screen();
+            for (var i = 0; i < 75 && !screen.Contains(text); i++)
+            {
+                Thread.Sleep(200);
+                screen = phone.Screen();
+            }
+            Assert.Contains(text, screen);
+            return screen;
+        }
+
+        /// <summary>Registers a new user through the login page and waits for the home page signed in.</summary>
+        public static string Register(this Phone phone, string user, string password = "secret")
+        {
+            phone.Tap("bottomToolbar.btnThree");
+            phone.Type("userName", user);
+            phone.Type("email", user + "@example.com");
+            phone.Type("password", password);
+            phone.Tap("btnRegister");
+            return phone.SignedIn();
+        }
+
+        public static string Login(this Phone phone, string user, string password = "secret")
+        {
+            phone.Tap("bottomToolbar.btnThree");
+            phone.Type("userName", user);
+            phone.Type("password", password);
+            phone.Tap("btnLogin");
+            return phone.SignedIn();
+        }
+
+        /// <summary>Home signed in, with every data file downloaded (saves are dropped before that).</summary>
+        static string SignedIn(this Phone phone)
+        {
+            var screen = phone.WaitFor("bottomToolbar.btnThree: Button \"Settings\"");
+            for (var i = 0; i < 75 && !SyncManager.DownloadsCompleted(); i++)
+                Thread.Sleep(200);
+            Assert.True(SyncManager.DownloadsCompleted());
+            phone.Wait(0.5);
+            return screen;
+        }
+
+        /// <summary>Answers the Add sheet on the home page.</summary>
+        public static string Add(this Phone phone, string what)
+        {
+            phone.Tap("bottomToolbar.btnTwo");
+            return phone.Choose(what);
+        }
+
+        public static void NoCrash(this Phone phone) => Assert.Empty(phone.Crashes);
+    }
+}
