@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Xamarin.Forms;
 
 namespace rentazo
@@ -170,16 +169,10 @@ namespace rentazo
             if (!Save())
             {
                 MessagingCenter.Send<Page, bool>(this, "SetMainEditMode", true);
-                AddDoneButton();
                 return;
             }
 
             isEditMode = isEdit;
-
-            if (isEditMode)
-            {
-                AddDoneButton();
-            }
 
             foreach (View field in fields)
             {
@@ -202,18 +195,6 @@ namespace rentazo
             if (isNavigationMode)
             {
                 Application.Current.MainPage.Navigation.PopAsync();
-            }
-        }
-
-        /// <summary>
-        /// A new entry starts in edit mode without the tap that adds Done (App.OnClickAddX), and an
-        /// entry that cannot be saved stays in edit mode after Done removed itself.
-        /// </summary>
-        void AddDoneButton()
-        {
-            if (!ToolbarItems.Any(toolbarItem => toolbarItem.Text == "Done"))
-            {
-                ((App)Application.Current).AddDoneButton(this);
             }
         }
 

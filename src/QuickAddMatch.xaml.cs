@@ -17,5 +17,6 @@ namespace rentazo
         protected override string ParentText(Tournament parent) => parent.Name;
         protected override List<int> ChildIDs(Tournament parent) => parent.Match;
         protected override void UpdateParent(Tournament parent) => TournamentDataManager.UpdateTournament(parent);
+        protected override Tournament GetParentBySelection(string selection) => TournamentDataManager.GetTournamentBySelection(selection);
     }
 }

@@ -21,6 +21,12 @@ namespace rentazo
         protected abstract List<int> ChildIDs(P parent);
         protected abstract void UpdateParent(P parent);
 
+        /// <summary>The parent whose text the picker shows.</summary>
+        protected virtual P GetParentBySelection(string selection)
+        {
+            return parents.Find(parent => ParentText(parent) == selection);
+        }
+
         /// <summary>
         /// Called after InitializeComponent with the parent picker and the other fields besides
         /// the notes.
@@ -56,14 +62,15 @@ namespace rentazo
                 return true;
             }
 
-            if (parentPicker.SelectedIndex < 0 || parentPicker.SelectedIndex >= parents.Count)
+            // Nothing picked, or no parent has the picked text: nothing is written.
+            P parent = GetParentBySelection(parentPicker.SelectedItem as string);
+            if (parent == null)
             {
                 return false;
             }
 
             base.Save();
 
-            P parent = parents[parentPicker.SelectedIndex];
             if (!ChildIDs(parent).Contains(item.ID))
             {
                 ChildIDs(parent).Add(item.ID);

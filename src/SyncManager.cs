@@ -16,6 +16,7 @@ namespace rentazo
         private static int jsonUploadCounter = 0;
         private static List<string> m_OnlineFiles = new List<string> { };
         private static List<string> m_OfflineFiles = new List<string> { };
+        private static readonly System.Threading.SemaphoreSlim uploadLock = new System.Threading.SemaphoreSlim(1, 1);
 
         public static void ResetDownloadsCompleted()
         {
@@ -151,6 +152,9 @@ namespace rentazo
 
             var s3Client = S3Utils.S3Client;
 
+            // One upload at a time, in the order they were asked for, so an older copy of a file
+            // cannot reach the server after a newer one.
+            await uploadLock.WaitAsync();
             try
             {
                 await s3Client.PutObjectAsync(new PutObjectRequest()
@@ -162,6 +166,10 @@ namespace rentazo
             }
             catch (AmazonS3Exception)
             {
+            }
+            finally
+            {
+                uploadLock.Release();
             }
 
             File.Delete(localUploadedImageFilePath);
@@ -456,12 +464,11 @@ namespace rentazo
                         Key = Path.Combine(Constants.USER_FOLDER, fileName)
                     });
                 }
-                else
+
+                // A later media file may take the same name, so it must not count as online.
+                if (m_OnlineFiles.Contains(fileName))
                 {
-                    if (m_OnlineFiles.Contains(fileName))
-                    {
-                        m_OnlineFiles.Remove(fileName);
-                    }
+                    m_OnlineFiles.Remove(fileName);
                 }
             }
             catch (AmazonS3Exception)
