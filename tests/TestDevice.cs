@@ -69,6 +69,9 @@ namespace rentazo.Tests
             NewProcess();
             var phone = new Phone();
             phone.Start();
+            // Splash timers of the earlier app processes still tick here (a phone ends them with
+            // their process): the first tick after this takes the new app past its splash page.
+            UiThread.Invoke(() => Constants.SPLASH_APPEAR_COUNTER = 0);
             phone.Wait(3);
             return phone;
         }
@@ -81,7 +84,6 @@ namespace rentazo.Tests
             {
                 typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
                 Constants.USER_FOLDER = "";
-                Constants.SPLASH_APPEAR_COUNTER = 0;
                 LoginManager.Reset();
                 SyncManager.ResetDownloadsCompleted();
                 SyncManager.ClearOfflineFiles();
