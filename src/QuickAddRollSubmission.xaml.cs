@@ -182,7 +182,8 @@ namespace rentazo
             // in edit mode and the colours are left as they are.
             if (!isEdit && rollSubmission != null)
             {
-                SaveRollSubmission();
+                if (ValidData())
+                    SaveRollSubmission();
                 if (!SaveRoll())
                 {
                     //If error on save, switch back to edit mode

@@ -140,7 +140,8 @@ namespace rentazo
             isEditMode = isEdit;
             if (!isEditMode && teamMember != null)
             {
-                SaveTeamMember();
+                if (ValidData())
+                    SaveTeamMember();
                 if (!SaveTeam())
                 {
                     //If error on save, switch back to edit mode

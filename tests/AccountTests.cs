@@ -27,7 +27,7 @@ namespace rentazo.Tests
             var phone = TestDevice.Start();
             var user = TestDevice.NewUser();
             phone.Register(user);
-            Assert.True(S3Utils.S3Client.GetObjectMetadataAsync("mybjjnotes", user + ".dat").Result != null);
+            Assert.True(TestDevice.OnServer(user + ".dat"));
 
             var other = TestDevice.Start();
             other.Tap("bottomToolbar.btnThree");

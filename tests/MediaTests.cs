@@ -18,15 +18,7 @@ namespace rentazo.Tests
             var found = !expected;
             for (var i = 0; i < 50 && found != expected; i++)
             {
-                try
-                {
-                    S3Utils.S3Client.GetObjectMetadataAsync("mybjjnotes", user + "_files/" + name).Wait();
-                    found = true;
-                }
-                catch (AggregateException)
-                {
-                    found = false;
-                }
+                found = TestDevice.OnServer(user + "_files/" + name);
                 if (found != expected)
                     Thread.Sleep(100);
             }

@@ -8,19 +8,6 @@ namespace rentazo.Tests
     /// <summary>J15 settings: kept and uploaded, version, rate app, logout and delete account.</summary>
     public class SettingsTests
     {
-        static bool OnServer(string key)
-        {
-            try
-            {
-                S3Utils.S3Client.GetObjectMetadataAsync("mybjjnotes", key).Wait();
-                return true;
-            }
-            catch (AggregateException)
-            {
-                return false;
-            }
-        }
-
         static (int, int, bool) Kept()
         {
             var settings = SettingsDataManager.GetSettings();
@@ -88,8 +75,8 @@ namespace rentazo.Tests
             phone.Choose("Ok");
             screen = phone.WaitFor("bottomToolbar.btnThree: Button \"Log in\"");
             Assert.Contains("lblTechniqueName: Label \"No Techniques\"", screen);
-            Assert.False(OnServer(user + ".dat") || OnServer(user + "@example.com.dat"));
-            Assert.DoesNotContain(new[] { "settings.json", "techniques.json", "medias.json" }, name => OnServer(user + "_files/" + name));
+            Assert.False(TestDevice.OnServer(user + ".dat") || TestDevice.OnServer(user + "@example.com.dat"));
+            Assert.DoesNotContain(new[] { "settings.json", "techniques.json", "medias.json" }, name => TestDevice.OnServer(user + "_files/" + name));
 
             phone.Tap("bottomToolbar.btnThree");
             phone.Type("userName", user);

@@ -10,16 +10,6 @@ namespace rentazo.Tests
     /// <summary>J19 sync, and the data rules the jobs rest on.</summary>
     public class SyncTests
     {
-        static byte[] ServerFile(string user, string name)
-        {
-            using (var response = S3Utils.S3Client.GetObjectAsync("mybjjnotes", user + "_files/" + name).Result)
-            using (var bytes = new MemoryStream())
-            {
-                response.ResponseStream.CopyTo(bytes);
-                return bytes.ToArray();
-            }
-        }
-
         [Fact]
         public void SavedEntriesAndMediaAreEncryptedOnS3AndComeBackOnANewDevice()
         {
@@ -36,9 +26,8 @@ namespace rentazo.Tests
             phone.WaitFor("lblMediaData: Label \"1 Pictures / 0 Videos\"");
             phone.Wait(1);
 
-            var file = ServerFile(user, "techniques.json");
-            Assert.DoesNotContain("Armbar", Encoding.UTF8.GetString(file));
-            Assert.Contains("Armbar", Crypto.DecryptAes(file.Skip(16).ToArray(), "ENCRYPTION_PASSWORD_PLACEHOLDER", file.Take(16).ToArray()));
+            Assert.DoesNotContain("Armbar", Encoding.UTF8.GetString(TestDevice.ServerFile(user, "techniques.json")));
+            Assert.Contains("Armbar", TestDevice.ServerText(user, "techniques.json"));
 
             var fresh = TestDevice.Start();
             Assert.Contains("lblTechniqueName: Label \"No Techniques\"", fresh.Screen());

@@ -120,7 +120,7 @@ namespace rentazo.Tests
                 Thread.Sleep(200);
                 screen = phone.Screen();
             }
-            Assert.Contains(text, screen);
+            Assert.True(screen.Contains(text), $"not on the screen: {text}\n{screen}\n{string.Join("\n", phone.Log.TakeLast(10))}");
             return screen;
         }
 
@@ -163,5 +163,44 @@ namespace rentazo.Tests
         }
 
         public static void NoCrash(this Phone phone) => Assert.Empty(phone.Crashes);
+
+        /// <summary>Whether the key is in the app's bucket on the S3 stand-in.</summary>
+        public static bool OnServer(string key)
+        {
+            try
+            {
+                S3Utils.S3Client.GetObjectMetadataAsync("mybjjnotes", key).Wait();
+                return true;
+            }
+            catch (AggregateException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>The user's file as stored on S3 (salt, then the encrypted data), or null.</summary>
+        public static byte[] ServerFile(string user, string name)
+        {
+            try
+            {
+                using (var response = S3Utils.S3Client.GetObjectAsync("mybjjnotes", user + "_files/" + name).Result)
+                using (var bytes = new MemoryStream())
+                {
+                    response.ResponseStream.CopyTo(bytes);
+                    return bytes.ToArray();
+                }
+            }
+            catch (AggregateException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>The user's data file on S3 decrypted as the app reads it, or "" when there is none.</summary>
+        public static string ServerText(string user, string name)
+        {
+            var data = ServerFile(user, name);
+            return data == null ? "" : Crypto.DecryptAes(data.Skip(16).ToArray(), "ENCRYPTION_PASSWORD_PLACEHOLDER", data.Take(16).ToArray());
+        }
     }
 }
