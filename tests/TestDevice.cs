@@ -32,6 +32,9 @@ namespace rentazo.Tests
             listener.Stop();
             var moto = Process.Start(new ProcessStartInfo("moto_server", $"-H 127.0.0.1 -p {port}")
                 { RedirectStandardOutput = true, RedirectStandardError = true });
+            // Its request log is read and dropped: a full pipe would stop the server.
+            moto.BeginOutputReadLine();
+            moto.BeginErrorReadLine();
             AppDomain.CurrentDomain.ProcessExit += (s, e) => moto.Kill();
             var url = $"http://127.0.0.1:{port}";
             using (var http = new HttpClient())
