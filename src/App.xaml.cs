@@ -273,10 +273,9 @@ namespace rentazo
             ApplyAppTheme(RequestedTheme);
 
             // The subscription must exist before the splash page is pushed, or a CallAfterSplash
-            // sent early by the splash would be lost. The subscriber is the NavigationPage that is
-            // MainPage at this moment; a later theme change replaces MainPage but not this
-            // subscriber.
-            MessagingCenter.Subscribe<Xamarin.Forms.Page, bool>(MainPage, "CallAfterSplash", (sender, arg) =>
+            // sent early by the splash would be lost. The subscriber is the App, which outlives
+            // the NavigationPage that a theme change replaces.
+            MessagingCenter.Subscribe<Xamarin.Forms.Page, bool>(this, "CallAfterSplash", (sender, arg) =>
                 {
                     AfterSplash(); //start the main page
                 }
@@ -300,14 +299,14 @@ namespace rentazo
         {
             //get global notifications here
 
-            MessagingCenter.Subscribe<Xamarin.Forms.Page, bool>(MainPage, "SetMainEditMode", (sender, arg) =>
+            MessagingCenter.Subscribe<Xamarin.Forms.Page, bool>(this, "SetMainEditMode", (sender, arg) =>
             {
                 isEditMode = arg;
             });
 
             //get global notifications here
             
-            MessagingCenter.Subscribe<Xamarin.Forms.Page, bool>(MainPage, "SetMainListEditMode", (sender, arg) =>
+            MessagingCenter.Subscribe<Xamarin.Forms.Page, bool>(this, "SetMainListEditMode", (sender, arg) =>
             {
                 isListEditMode = arg;
             });

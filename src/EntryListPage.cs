@@ -92,6 +92,11 @@ namespace rentazo
             // a child list may tear down again when it goes.
             SetEditMode(false);
             MessagingCenter.Send<Page, bool>(this, "SetMediaMode", false);
+
+            // A closed list page leaves its manager unfiltered, so the home tiles count all
+            // entries; while an edit page is pushed on top, the search stays.
+            if (!Navigation.NavigationStack.Contains(this))
+                GetEntries("");
         }
 
         void LoadEntries()

@@ -275,10 +275,7 @@ namespace rentazo
 			belt.Item = BeltDataManager.GetLatestListItem();
 			lblBeltDate.Text = $"{belt.Item.Date:M/d/yyyy}";
 			lblBeltColor.Text = belt.Item.Color;
-			// The stripe label is set only when a stripe is present, so a later belt without a
-			// stripe leaves the previous stripe text in place.
-			if (belt.Item.Stripe != "")
-				lblBeltStripe.Text = $"{belt.Item.Stripe} stripe";
+			lblBeltStripe.Text = belt.Item.Stripe != "" ? $"{belt.Item.Stripe} stripe" : "";
 			lblBeltStatus.BackgroundColor = GetStatus(belt.Item.Date, EntryType.Belt);
 		}
 		private void SetSeminarTile()

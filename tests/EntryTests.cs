@@ -330,6 +330,12 @@ namespace rentazo.Tests
             Assert.Contains("bottomToolbar.btnOne: Button \"\"", screen);
             Assert.Equal("Straight armlock", TechniqueDataManager.Techniques.Single().Name);
             Uploaded(user, "techniques.json", "Kimura", false);
+
+            // Leaving the list ends its search: the home tile counts all of today's techniques.
+            phone.Type("searchBar", "Kimura");
+            phone.Back();
+            Add(phone, "Technique", "type editName Triangle");
+            Assert.Contains("lblTechniquesToday: Label \"2 techniques today\"", phone.WaitFor("== rentazoPage"));
             phone.NoCrash();
         }
 

@@ -45,7 +45,7 @@ namespace rentazo.Tests
             Add(phone, "Roll", ("editRolledWith", "Sam"));
             Add(phone, "Roll Submission", ("editSubmission", "Choke"), ("editWhoSubmitted", 1));
             Add(phone, "Roll Submission", ("editSubmission", "Kimura"));
-            Add(phone, "Belt", ("editColor", 1), ("editStripe", 2));
+            Add(phone, "Belt", ("editColor", 1), ("editStripe", 2), ("editDate", DateTime.Today.AddDays(-1)));
             Add(phone, "Seminar", ("editSubject", "Leg locks"));
             Add(phone, "Tournament", ("editName", "Open"));
             Add(phone, "Match", ("editResult", 0));
@@ -65,6 +65,10 @@ namespace rentazo.Tests
                 "lblTeamName: Label \"Gym\"",
             })
                 Assert.Contains(line, screen);
+
+            // A newer belt without a stripe shows none.
+            Add(phone, "Belt", ("editColor", 2));
+            Assert.Contains("lblBeltColor: Label \"Purple\"\nlblBeltStripe: Label \"\"", phone.Screen());
 
             // The sync indicator is off once the files have moved.
             phone.Wait(1);
@@ -206,6 +210,7 @@ namespace rentazo.Tests
         public void TheDeviceThemeGivesItsColours()
         {
             var phone = TestDevice.Start();
+            phone.Register(TestDevice.NewUser());
             try
             {
                 var seen = new System.Collections.Generic.List<Color>();
@@ -226,6 +231,15 @@ namespace rentazo.Tests
                     seen.Add((Color)colours["PageBackgroundColor"]);
                 }
                 Assert.NotEqual(seen[0], seen[1]);
+
+                // Once the replaced pages are collected, Share and the camera still answer.
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                phone.Tap("bottomToolbar.btnFour");
+                phone.Add("Media");
+                phone.Choose("Picture");
+                Assert.Contains(phone.Log, line => line.StartsWith("[share]"));
+                Assert.Contains(phone.Log, line => line.StartsWith("[camera]"));
             }
             finally
             {

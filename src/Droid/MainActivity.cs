@@ -98,11 +98,11 @@ namespace rentazo.Droid
 
         private void AddSubScriptions()
         {
-            // Subscriptions are keyed to the MainPage instance as sender; the bool from
-            // OnClickAddMedia is true for a photo and false for a video.
-            MessagingCenter.Subscribe<Page, bool>(thisApp.MainPage, "OnClickAddMedia", (sender, arg) => { SubscribeToAddMedia(arg); });
-            MessagingCenter.Subscribe<Page, bool>(thisApp.MainPage, "OnClickLogin", (sender, arg) => { SubscribeToLogin(); });
-            MessagingCenter.Subscribe<Page, bool>(thisApp.MainPage, "OnClickShare", (sender, arg) => { SubscribeToShare();  });
+            // The activity subscribes, as it outlives the MainPage that a theme change replaces;
+            // the bool from OnClickAddMedia is true for a photo and false for a video.
+            MessagingCenter.Subscribe<Page, bool>(this, "OnClickAddMedia", (sender, arg) => { SubscribeToAddMedia(arg); });
+            MessagingCenter.Subscribe<Page, bool>(this, "OnClickLogin", (sender, arg) => { SubscribeToLogin(); });
+            MessagingCenter.Subscribe<Page, bool>(this, "OnClickShare", (sender, arg) => { SubscribeToShare();  });
         }
 
         private void SubscribeToLogin()
