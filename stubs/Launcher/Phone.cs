@@ -102,10 +102,13 @@ namespace Stubs
             return new[] { TapElement(Usable(element, target), target) };
         });
 
-        /// <summary>Focuses the field, then the user's text replaces its text.</summary>
+        /// <summary>Focuses the field, then the user's text replaces its text; on a web view, follows a link to the URL.</summary>
         public string Type(string name, string text) => Act(() =>
         {
-            var input = Usable(name) as InputView ?? throw new Refusal(name + " is not a text field");
+            var element = Usable(name);
+            if (element is WebView web)
+                return new Action[] { () => web.Source = text };
+            var input = element as InputView ?? throw new Refusal(name + " is not a text field or web view");
             return new Action[]
             {
                 () => input.Focus(),
@@ -220,7 +223,7 @@ namespace Stubs
             var page = Activity?.TopPage;
             if (page == null)
                 return "(no page)";
-            var lines = new List<string> { $"== {page.GetType().Name} {Quote(page.Title)}" };
+            var lines = new List<string> { $"== {page.GetType().Name} {Quote(page.Title)}{Hex(page.BackgroundColor)}" };
             var items = ToolbarItems(page);
             if (items.Count > 0)
                 lines.Add("toolbar: " + string.Join(" ", items.Select(item => "[" + ToolbarLabel(item) + (item.IsEnabled ? "" : " disabled") + "]")));
@@ -405,6 +408,7 @@ namespace Stubs
                 case MenuItem item: return " " + Quote(item.Text);
                 case FlowListView flow: return $" ({flow.FlowItemsSource?.Cast<object>().Count() ?? 0} rows)";
                 case ListView list: return $" ({list.TemplatedItems.Count} rows)";
+                case BoxView box: return Hex(box.BackgroundColor != Color.Default ? box.BackgroundColor : box.Color);
             }
             var source = element.GetType().GetProperty("Source")?.GetValue(element);
             switch (source)
@@ -476,6 +480,8 @@ namespace Stubs
             var sheet = (ActionSheetArguments)dialog;
             return sheet.Buttons.Concat(new[] { sheet.Destruction, sheet.Cancel }).Where(button => button != null).ToList();
         }
+
+        static string Hex(Color color) => color == Color.Default ? "" : " " + color.ToHex();
 
         static string Quote(string text) => "\"" + (text ?? "").Replace("\r", "").Replace("\n", "\\n") + "\"";
     }
