@@ -68,6 +68,8 @@ namespace rentazo
 		{
 			base.OnAppearing();
 
+			isMediaMode = false;
+
 			// Clears any active team member so the media count applies to the team, not a member.
 			MediaDataManager.SetActiveTeamMember(null);
 

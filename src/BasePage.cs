@@ -34,9 +34,8 @@ namespace rentazo
         protected override void OnSizeAllocated(double width, double height)
         {
             base.OnSizeAllocated(width, height); //must be called
-            // Both sizes must change before the layout reruns, so a change in only width or only
-            // height is skipped.
-            if (_height != height && _width != width)
+            // The layout reruns when either size changes.
+            if (_height != height || _width != width)
             {
                 _height = height;
                 _width = width;

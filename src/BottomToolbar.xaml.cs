@@ -38,15 +38,15 @@ namespace rentazo
         double _height;
         double _width;
 
-        public string BtnOneText { get; set; }
-        public string BtnTwoText { get; set; }
-        public string BtnThreeText { get; set; }
-        public string BtnFourText { get; set; }
+        public string BtnOneText { get => (string)GetValue(BtnOneTextProperty); set => SetValue(BtnOneTextProperty, value); }
+        public string BtnTwoText { get => (string)GetValue(BtnTwoTextProperty); set => SetValue(BtnTwoTextProperty, value); }
+        public string BtnThreeText { get => (string)GetValue(BtnThreeTextProperty); set => SetValue(BtnThreeTextProperty, value); }
+        public string BtnFourText { get => (string)GetValue(BtnFourTextProperty); set => SetValue(BtnFourTextProperty, value); }
 
-        public Command BtnOneCommand { get; set; }
-        public Command BtnTwoCommand { get; set; }
-        public Command BtnThreeCommand { get; set; }
-        public Command BtnFourCommand { get; set; }
+        public Command BtnOneCommand { get => (Command)GetValue(BtnOneCommandProperty); set => SetValue(BtnOneCommandProperty, value); }
+        public Command BtnTwoCommand { get => (Command)GetValue(BtnTwoCommandProperty); set => SetValue(BtnTwoCommandProperty, value); }
+        public Command BtnThreeCommand { get => (Command)GetValue(BtnThreeCommandProperty); set => SetValue(BtnThreeCommandProperty, value); }
+        public Command BtnFourCommand { get => (Command)GetValue(BtnFourCommandProperty); set => SetValue(BtnFourCommandProperty, value); }
 
         public static void BtnOneTextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {

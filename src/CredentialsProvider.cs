@@ -26,7 +26,7 @@ namespace rentazo
 			        PasswordErrorMessage = ""
 		        });
 	        }
-            else if (LoginManager.UserName.ToLower() != userName.ToLower() || LoginManager.Password.ToLower() != password.ToLower())
+            else if (LoginManager.UserName.ToLower() != userName.ToLower() || !PasswordMatches(password, LoginManager.Password))
 			{
 				failCallback?.Invoke(new LoginScreenFaultDetails
 				{
@@ -62,7 +62,7 @@ namespace rentazo
 			if (userNameExists == false && emailExists == false)
 			{
 				var data = new System.Collections.Generic.List<string>();
-				data.Add(password);
+				data.Add(HashPassword(password, Crypto.CreateSalt(16)));
 				data.Add(email);
 				await SyncManager.UploadData(userNameFile, JsonHelper.Serialize(data));
 				userNameFileSent = true;
@@ -96,7 +96,7 @@ namespace rentazo
 				else if (userNameExists)
 					userNameErrorMessage = "User name already exists";
 				else if(emailExists)
-					userNameErrorMessage = "Email already in use by another user";
+					emailErrorMessage = "Email already in use by another user";
 				else
 					commonErrorMessage = "Oops, something went wrong.  Check your internet connection and try again.";
 				failCallback?.Invoke(new LoginScreenFaultDetails
@@ -113,7 +113,7 @@ namespace rentazo
 		{
 			LoginManager.Reset();
 			Constants.USER_FOLDER = "";
-			email = email.ToLower();
+			email = email.ToLower().Trim();
 			await SyncManager.DownloadData(email + ".dat");
 			if (LoginManager.UserName == "")
 			{
@@ -141,12 +141,14 @@ namespace rentazo
 				}
 				else
 				{
-					var plainTextBody = "Your password:" + LoginManager.Password;
+					// The stored password is only a hash: a new one is mailed, and stored once it is sent.
+					var newPassword = Convert.ToBase64String(Crypto.CreateSalt(9));
+					var plainTextBody = "Your password:" + newPassword;
 					var htmlBody = @"<html>
 					<head></head>
 					<body>
 					  <h1>My Bjj Notes Password Request</h1>
-					  <p>Your password: " + LoginManager.Password + @"</p>
+					  <p>Your password: " + newPassword + @"</p>
 					</body>
 					</html>";
 					using (var client = new Amazon.SimpleEmail.AmazonSimpleEmailServiceClient(S3Utils.CredentialsSES, Constants.REGIONSES))
@@ -194,12 +196,30 @@ namespace rentazo
 							return;
 						}
 					}
+					await SyncManager.UploadData(LoginManager.UserName + ".dat",
+						JsonHelper.Serialize(new System.Collections.Generic.List<string> { HashPassword(newPassword, Crypto.CreateSalt(16)), LoginManager.Email }));
 					LoginManager.Reset();
 					successCallback?.Invoke();
 				}
 			}
 		}
 		#endregion
+
+		/// <summary>
+		/// A password is stored as "$pbkdf2$" + salt + "$" + derived key (base64). An account
+		/// registered before passwords were hashed still holds its password as typed.
+		/// </summary>
+		static string HashPassword(string password, byte[] salt)
+		{
+			return "$pbkdf2$" + Convert.ToBase64String(salt) + "$" + Convert.ToBase64String(Crypto.CreateDerivedKey(password, salt, 32, 10000));
+		}
+
+		static bool PasswordMatches(string password, string stored)
+		{
+			if (!stored.StartsWith("$pbkdf2$"))
+				return password == stored;
+			return HashPassword(password, Convert.FromBase64String(stored.Split('$')[2])) == stored;
+		}
 
 		public bool ShowPasswordResetLink => true;
 

@@ -73,16 +73,14 @@ namespace rentazo
         }
         private bool IsValidUri(string uri, out Uri validUri)
         {
-            // Any text containing "@" is treated as an e-mail address, so it opens through mailto
+            // Text with "@" and no "/" is taken as an e-mail address, so it opens through mailto
             // instead of the in-app browser.
-            if (uri.Contains("@"))
+            if (uri.Contains("@") && !uri.Contains("/"))
                 uri = "mailto:" + uri;
 
             //make sure this is lowercase https
-            if(uri.Contains("http:"))
+            if(uri.StartsWith("http:"))
             {
-                // Only the first five characters are replaced, so "http:" must come at the very
-                // start; "xhttp:" would be cut wrongly.
                 uri = "https:" + uri.Substring(5);
             }
 

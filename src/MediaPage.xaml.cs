@@ -303,7 +303,8 @@ namespace rentazo
       await Task.Run (() =>
       {
         int numSelected = selectedMedia.Count;
-        foreach (var item in selectedMedia)
+        // A copy, since taps on the UI thread may change the selection meanwhile.
+        foreach (var item in selectedMedia.ToArray())
         {
           MediaDataManager.DeleteMedia (item);
 

@@ -56,7 +56,8 @@ namespace rentazo
           {
             using (Bitmap thumb = ThumbnailUtils.CreateVideoThumbnail (filename, ThumbnailKind.MicroKind))
             {
-              thumb.Compress (Bitmap.CompressFormat.Png, 100, stream);
+              // null when the video cannot be decoded: the thumbnail stays empty.
+              thumb?.Compress (Bitmap.CompressFormat.Png, 100, stream);
               stream.Seek (0, SeekOrigin.Begin);
             }
 

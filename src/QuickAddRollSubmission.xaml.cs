@@ -97,11 +97,10 @@ namespace rentazo
             if (roll == null)
                 return false;
 
-            //Add new RollSubmission to roll
-            roll.RollSubmission.Add(rollSubmission.ID);
+            //Add new RollSubmission to roll, once however often it is saved
+            if (!roll.RollSubmission.Contains(rollSubmission.ID))
+                roll.RollSubmission.Add(rollSubmission.ID);
 
-            // Adds the submission ID on every successful save, so saving the same submission twice
-            // lists its ID twice on the roll.
             if (RollDataManager.Exists(roll))
                 RollDataManager.UpdateRoll(roll);
             else

@@ -218,8 +218,9 @@ namespace rentazo
             if (this.team == null)
                 return false;
 
-            //Add new team member to team
-            this.team.TeamMember.Add(this.teamMember.ID);
+            //Add new team member to team, once however often it is saved
+            if (!this.team.TeamMember.Contains(this.teamMember.ID))
+                this.team.TeamMember.Add(this.teamMember.ID);
 
             if (DataManager.TeamDataManager.Exists(this.team))
                 DataManager.TeamDataManager.UpdateListItem(this.team);

@@ -50,6 +50,7 @@ namespace rentazo
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            currentTimer?.Dispose(); // a new one starts when the page appears again
             Content = null;
             BindingContext = null;
             GC.Collect(1);

@@ -24,9 +24,9 @@ namespace rentazo
 
         public static string GetMaxString(string input, int maxLength)
         {
-            if (input.Length < maxLength)
+            if (input.Length <= maxLength)
                 return input;
-            // Input of at least maxLength characters comes back exactly maxLength long: 10
+            // Input over maxLength characters comes back exactly maxLength long: 10
             // characters with maxLength 8 gives 5 characters plus "...". maxLength under 3 throws.
             return input.Substring(0, maxLength - 3) + "...";
         }

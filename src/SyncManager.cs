@@ -123,7 +123,7 @@ namespace rentazo
                     json = JsonHelper.Serialize(MediaDataManager.Medias);
                     foreach (Media media in MediaDataManager.Medias)
                     {
-                        UploadMediaFile(media.Source);
+                        await UploadMediaFile(media.Source);
                     }
                     break;
                 default:
@@ -164,7 +164,7 @@ namespace rentazo
                     Key = Path.Combine(Constants.USER_FOLDER, fileName)
                 });
             }
-            catch (AmazonS3Exception)
+            catch (Exception)
             {
             }
             finally
@@ -180,6 +180,9 @@ namespace rentazo
         public static async Task DownloadData(string fileName)
         {
             var s3Client = S3Utils.S3Client;
+            // A data file counts toward DownloadsCompleted once it is read; a failure before that
+            // takes its count back, so local data never replaces what could not be read.
+            var read = false;
 
             try
             {
@@ -208,7 +211,7 @@ namespace rentazo
                         byte[] salt = binaryReader.ReadBytes(16);
 
                         var json = Crypto.DecryptAes(binaryReader.ReadBytes((int)binaryReader.BaseStream.Length - 16), "ENCRYPTION_PASSWORD_PLACEHOLDER", salt);
-                        json = json.Replace(":null", ":\"\"");
+                        json = System.Text.RegularExpressions.Regex.Replace(json, "(?<=[{,]\"[^\"]*\"):null(?=[,}])", ":\"\"");
 
                         switch (fileName)
                         {
@@ -277,6 +280,7 @@ namespace rentazo
                             default:
                                 {
                                     downloadCompleteCounter--;
+                                    read = true;
                                     if (fileName.Contains("@")) // This is an email
                                     {
                                         LoginManager.UserName = JsonHelper.Deserialize<List<string>>(json)[0];
@@ -293,6 +297,11 @@ namespace rentazo
                         }
                     }
                 }
+                else if (fileName.EndsWith(".dat"))
+                {
+                    downloadCompleteCounter--; // no such account: nothing to count
+                }
+                read = true;
 
                 MessagingCenter.Send<Page, bool>(Application.Current.MainPage, "SetSyncIndicator", (--activeSyncCounter) > 0);
 
@@ -304,10 +313,12 @@ namespace rentazo
             }
             catch (AmazonS3Exception)
             {
+                if (!read) downloadCompleteCounter--;
                 MessagingCenter.Send<Page, bool>(Application.Current.MainPage, "SetSyncIndicator", (--activeSyncCounter) > 0);
             }
             catch (Exception)
             {
+                if (!read) downloadCompleteCounter--;
                 MessagingCenter.Send<Page, bool>(Application.Current.MainPage, "SetSyncIndicator", (--activeSyncCounter) > 0);
             }
         }
@@ -321,7 +332,7 @@ namespace rentazo
             }
         }
 
-        private static async void UploadMediaFile(string fileName)
+        private static async Task UploadMediaFile(string fileName)
         {
             var s3Client = S3Utils.S3Client;
 
@@ -363,6 +374,10 @@ namespace rentazo
             {
                 MessagingCenter.Send<Page, bool>(Application.Current.MainPage, "SetSyncIndicator", (--activeSyncCounter) > 0);
                 //bucket not found, no file on server, connection problems
+            }
+            catch (Exception)
+            {
+                MessagingCenter.Send<Page, bool>(Application.Current.MainPage, "SetSyncIndicator", (--activeSyncCounter) > 0);
             }
         }
 
@@ -416,7 +431,7 @@ namespace rentazo
                             return;
                         }
 
-                        using (var bw = new BinaryWriter(new FileStream(localFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite)))
+                        using (var bw = new BinaryWriter(new FileStream(localFilePath, FileMode.Create, FileAccess.ReadWrite)))
                         {
                             bw.Write(imgbytes);
                             bw.Close();
@@ -487,6 +502,21 @@ namespace rentazo
 
             try
             {
+                // S3 has no folders: each file under the folder's name is deleted, a page at a time.
+                ListObjectsV2Response listed;
+                do
+                {
+                    listed = await s3Client.ListObjectsV2Async(new ListObjectsV2Request()
+                    {
+                        BucketName = "mybjjnotes".ToLowerInvariant(),
+                        Prefix = Constants.USER_FOLDER + "/"
+                    });
+                    foreach (var file in listed.S3Objects)
+                    {
+                        await s3Client.DeleteObjectAsync("mybjjnotes".ToLowerInvariant(), file.Key);
+                    }
+                } while (listed.IsTruncated);
+
                 await s3Client.DeleteObjectAsync(new DeleteObjectRequest()
                 {
                     BucketName = "mybjjnotes".ToLowerInvariant(), //needed to make request successful

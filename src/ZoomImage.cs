@@ -23,12 +23,13 @@ namespace rentazo
     public ZoomImage(int id, Page page, string source)
     {
       // Decoded at most 1024x1024 and re-encoded as JPEG so the zoom view holds a bounded bitmap.
-      // The same stream is handed to every load, so a second read starts at its end.
+      // Each load gets a new stream over the JPEG bytes.
       Bitmap testBitmap = BitmapHelpers.LoadAndResizeBitmap (source, 1024, 1024);
       Stream stream = new MemoryStream();
       testBitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
+      testBitmap.Recycle();
       stream.Seek (0, SeekOrigin.Begin);
-      var imageSource = ImageSource.FromStream(() => stream);
+      var imageSource = ImageSource.FromStream(() => new MemoryStream(((MemoryStream)stream).ToArray()));
       Device.BeginInvokeOnMainThread (() =>
         {
           this.Source = imageSource;
@@ -260,6 +261,7 @@ namespace rentazo
           break;
 
         case GestureStatus.Completed:
+        case GestureStatus.Canceled:
 
           // The clamp while running keeps Scale within range, so these spring-backs only act if
           // Scale was set elsewhere.

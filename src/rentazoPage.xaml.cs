@@ -564,7 +564,7 @@ namespace rentazo
 		public async void RateApp()
 		{
 			var answer = await DisplayActionSheet("Would you like to rate My Bjj Notes in Google Play?", "Cancel", "Ok");
-			if (answer != "Cancel")
+			if (answer == "Ok")
 			{
 				MainActivity.Instance.RateAndReview();
 			}
@@ -664,9 +664,8 @@ namespace rentazo
 		{
 			base.OnSizeAllocated(width, height);
 
-			// Both dimensions must change for the grid to be recomputed, so a change in only one
-			// dimension is ignored.
-			if (_height != height && _width != width)
+			// The grid is recomputed when either dimension changes.
+			if (_height != height || _width != width)
 			{
 				_height = height;
 				_width = width;

@@ -27,7 +27,9 @@ namespace rentazo.Tests
             var phone = TestDevice.Start();
             var user = TestDevice.NewUser();
             phone.Register(user);
-            Assert.True(TestDevice.OnServer(user + ".dat"));
+            var account = TestDevice.ServerText(null, user + ".dat");
+            Assert.Contains(user + "@example.com", account);
+            Assert.DoesNotContain("secret", account);
 
             var other = TestDevice.Start();
             other.Tap("bottomToolbar.btnThree");
@@ -57,7 +59,7 @@ namespace rentazo.Tests
             phone.Tap("btnLogin");
             phone.WaitFor("lblMessage: Label \"Username does not exist\"");
             phone.Type("userName", user);
-            phone.Type("password", "wrong");
+            phone.Type("password", "PW1");
             phone.Tap("btnLogin");
             phone.WaitFor("lblMessage: Label \"Incorrect username or password\"");
             phone.Back();
@@ -85,8 +87,10 @@ namespace rentazo.Tests
             phone.WaitFor("has been sent");
             var outbox = Path.Combine(Path.GetDirectoryName(TestDevice.Home), "outbox");
             var mail = Directory.GetFiles(outbox).Select(File.ReadAllText).Single(text => text.Contains(user + "@example.com"));
-            Assert.Contains("Your password:Hunter2", mail);
+            Assert.DoesNotContain("Hunter2", mail);
             Assert.False(LoginManager.IsLoggedIn());
+            phone.Back();
+            phone.Login(user, System.Text.RegularExpressions.Regex.Match(mail, "Your password:(\\S+)").Groups[1].Value);
             phone.NoCrash();
         }
     }

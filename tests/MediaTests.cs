@@ -67,6 +67,10 @@ namespace rentazo.Tests
             screen = phone.WaitFor("lblTechniqueName: Label \"Armbar\"");
             Assert.Contains("lblMediaData: Label \"1 Pictures / 1 Videos\"", screen);
             Assert.Equal(new[] { 1, 2 }, TechniqueDataManager.Techniques.Single().Media);
+
+            // A video that cannot be decoded is still listed, with an empty thumbnail.
+            File.WriteAllText(Path.Combine(TestDevice.Home, "norrotec_2.mp4"), "damaged");
+            Assert.Contains("flowListView: FlowListView (2 rows)", phone.Tap("tileMedia"));
             phone.NoCrash();
         }
 

@@ -40,6 +40,21 @@ namespace rentazo.Tests
                 System.Threading.Thread.Sleep(100);
             Assert.True(File.Exists(Path.Combine(TestDevice.Home, media.Source)));
             fresh.NoCrash();
+
+            // A data file that cannot be read is not counted as downloaded, so no save replaces it.
+            S3Utils.S3Client.PutObjectAsync(new Amazon.S3.Model.PutObjectRequest { BucketName = "mybjjnotes", Key = user + "_files/rolls.json", ContentBody = "damaged" }).Wait();
+            var damaged = TestDevice.Start();
+            damaged.Tap("bottomToolbar.btnThree");
+            damaged.Type("userName", user);
+            damaged.Type("password", "secret");
+            damaged.Tap("btnLogin");
+            damaged.WaitFor("lblMediaData: Label \"1 Pictures / 0 Videos\"");
+            damaged.Add("Roll");
+            damaged.Type("editRolledWith", "Sam");
+            damaged.Back();
+            damaged.Wait(1);
+            Assert.Equal("damaged", Encoding.UTF8.GetString(TestDevice.ServerFile(user, "rolls.json")));
+            damaged.NoCrash();
         }
 
         [Fact]

@@ -72,8 +72,8 @@ namespace rentazo.Tests
             NewProcess();
             var phone = new Phone();
             phone.Start();
-            // Splash timers of the earlier app processes still tick here (a phone ends them with
-            // their process): the first tick after this takes the new app past its splash page.
+            // The counter starts over as in a new process: the splash page's next tick takes the
+            // new app past it.
             UiThread.Invoke(() => Constants.SPLASH_APPEAR_COUNTER = 0);
             phone.Wait(3);
             return phone;
@@ -181,12 +181,12 @@ namespace rentazo.Tests
             }
         }
 
-        /// <summary>The user's file as stored on S3 (salt, then the encrypted data), or null.</summary>
+        /// <summary>The user's file as stored on S3 (salt, then the encrypted data), or null; with no user, an account file.</summary>
         public static byte[] ServerFile(string user, string name)
         {
             try
             {
-                using (var response = S3Utils.S3Client.GetObjectAsync("mybjjnotes", user + "_files/" + name).Result)
+                using (var response = S3Utils.S3Client.GetObjectAsync("mybjjnotes", user == null ? name : user + "_files/" + name).Result)
                 using (var bytes = new MemoryStream())
                 {
                     response.ResponseStream.CopyTo(bytes);

@@ -317,6 +317,7 @@ namespace rentazo.Droid
                     // Duration arrives as milliseconds. For 125000 ms: 125 s, 0 hours, 2 minutes,
                     // 5 seconds, stored as "2:05".
                     var durationAsMilliseconds = Long.ParseLong(thumbnail.ExtractMetadata(MetadataKey.Duration));
+                    thumbnail.Release();
                     var durationAsSeconds = (durationAsMilliseconds / 1000);
                     long hours = (long)durationAsSeconds / 3600;
                     long minutes = (durationAsSeconds - (hours * 3600)) / 60;
@@ -380,12 +381,11 @@ namespace rentazo.Droid
                 // The market link uses the running package name, while the web fallback below uses
                 // the fixed appPackageName.
                 Intent intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("market" + "://details?id=" + context.PackageName));
+                intent.AddFlags(ActivityFlags.NewTask);
                 context.StartActivity(intent);
             }
-            catch (PackageManager.NameNotFoundException)
-            {
-            } // package/app not found (no market on device)
-            catch (ActivityNotFoundException)
+            // package/app not found (no market on device), or no activity takes the market link
+            catch (Exception e) when (e is PackageManager.NameNotFoundException || e is ActivityNotFoundException)
             {
                 if (!string.IsNullOrEmpty(appPackageName))
                 {

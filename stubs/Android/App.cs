@@ -34,8 +34,8 @@ namespace Android.App
 
     public class Application
     {
-        /// <summary>The running activity once one is created, else a plain context.</summary>
-        public static Context Context { get; internal set; } = new Context();
+        /// <summary>The application's context, which is not an activity.</summary>
+        public static Context Context { get; } = new Context();
     }
 
     public class Activity : Context
@@ -43,11 +43,6 @@ namespace Android.App
         // Grants last as long as the process, as on a phone.
         static readonly HashSet<string> granted = new HashSet<string>();
         readonly Dictionary<int, View> views = new Dictionary<int, View>();
-
-        public Activity()
-        {
-            Application.Context = this;
-        }
 
         public Context BaseContext => this;
 

@@ -20,9 +20,14 @@ namespace Android.Content
 
         public Java.Lang.Object GetSystemService(string name) => name == ConnectivityService ? new ConnectivityManager() : null;
 
-        /// <summary>Prints what the phone opens: the share chooser, the store or the browser.</summary>
+        /// <summary>
+        /// Prints what the phone opens: the share chooser, the store or the browser. Outside an
+        /// activity, as on a phone, the intent must ask for a new task.
+        /// </summary>
         public void StartActivity(Intent intent)
         {
+            if (!(this is Android.App.Activity) && !intent.Flags.HasFlag(ActivityFlags.NewTask))
+                throw new Android.Util.AndroidRuntimeException("Calling startActivity() from outside of an Activity context requires the FLAG_ACTIVITY_NEW_TASK flag.");
             if (intent.Action == Intent.ActionChooser)
             {
                 var target = (Intent)intent.GetExtra(Intent.ExtraIntent);
@@ -69,6 +74,8 @@ namespace Android.Content
             return this;
         }
 
+        public ActivityFlags Flags => flags;
+
         public Intent AddFlags(ActivityFlags flags)
         {
             this.flags |= flags;
@@ -100,6 +107,16 @@ namespace Android.Content
     public class ActivityNotFoundException : Exception
     {
         public ActivityNotFoundException(string message) : base(message)
+        {
+        }
+    }
+}
+
+namespace Android.Util
+{
+    public class AndroidRuntimeException : Exception
+    {
+        public AndroidRuntimeException(string message) : base(message)
         {
         }
     }

@@ -59,6 +59,8 @@ namespace Android.Graphics
             return new Bitmap(blank);
         }
 
+        public void Recycle() => Dispose();
+
         protected override void Dispose(bool disposing)
         {
             Skia?.Dispose();

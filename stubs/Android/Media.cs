@@ -47,6 +47,8 @@ namespace Android.Media
             data = File.ReadAllBytes(path);
         }
 
+        public void Release() => data = null;
+
         /// <summary>The duration in ms, from the movie header (moov/mvhd); null when the file has none.</summary>
         public string ExtractMetadata(MetadataKey keyCode)
         {
@@ -98,8 +100,15 @@ namespace Android.Media
 
     public static class ThumbnailUtils
     {
-        public static Bitmap CreateVideoThumbnail(string filePath, ThumbnailKind kind) =>
-            File.Exists(filePath) ? Bitmap.Blank(96, 96, SKColors.Gray) : null;
+        /// <summary>A blank frame for a video that can be read; null, as on a phone, for one that cannot.</summary>
+        public static Bitmap CreateVideoThumbnail(string filePath, ThumbnailKind kind)
+        {
+            if (!File.Exists(filePath))
+                return null;
+            var video = new MediaMetadataRetriever();
+            video.SetDataSource(filePath);
+            return video.ExtractMetadata(MetadataKey.Duration) != null ? Bitmap.Blank(96, 96, SKColors.Gray) : null;
+        }
     }
 
     public class MediaScannerConnection : Java.Lang.Object
