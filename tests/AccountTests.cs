@@ -4,7 +4,7 @@ using Xunit;
 
 namespace rentazo.Tests
 {
-    /// <summary>J1 start, J2 register, J3 log in, J4 reset password.</summary>
+    /// <summary>Start, register, log in, reset password.</summary>
     public class AccountTests
     {
         [Fact]

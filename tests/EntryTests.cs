@@ -8,7 +8,7 @@ using Xunit;
 
 namespace rentazo.Tests
 {
-    /// <summary>J6-J13: the entries through their edit pages, quick adds and list pages.</summary>
+    /// <summary>The entries through their edit pages, quick adds and list pages.</summary>
     public class EntryTests
     {
         static Phone SignedIn(out string user)
@@ -74,7 +74,7 @@ namespace rentazo.Tests
         }
 
         [Fact]
-        public void J6TechniqueIsAddedListedEditedAndDeleted()
+        public void TechniqueIsAddedListedEditedAndDeleted()
         {
             var phone = SignedIn(out var user);
             Add(phone, "Technique", "type editName Armbar");
@@ -91,7 +91,7 @@ namespace rentazo.Tests
         }
 
         [Fact]
-        public void J7RollAndItsSubmissionAreAddedListedEditedAndDeleted()
+        public void RollAndItsSubmissionAreAddedListedEditedAndDeleted()
         {
             var phone = SignedIn(out var user);
             Add(phone, "Roll", "type editRolledWith Alex");
@@ -111,7 +111,7 @@ namespace rentazo.Tests
         }
 
         [Fact]
-        public void J8BeltStartsWhiteAndIsListedEditedAndDeleted()
+        public void BeltStartsWhiteAndIsListedEditedAndDeleted()
         {
             var phone = SignedIn(out var user);
             Assert.Contains("editColor: Picker \"White\"", Add(phone, "Belt", "pick editStripe 2"));
@@ -128,7 +128,7 @@ namespace rentazo.Tests
         }
 
         [Fact]
-        public void J9SeminarIsAddedListedEditedAndDeleted()
+        public void SeminarIsAddedListedEditedAndDeleted()
         {
             var phone = SignedIn(out var user);
             Add(phone, "Seminar", "type editSubject Leg locks");
@@ -144,7 +144,7 @@ namespace rentazo.Tests
         }
 
         [Fact]
-        public void J10TournamentAndItsMatchAreAddedListedEditedAndDeleted()
+        public void TournamentAndItsMatchAreAddedListedEditedAndDeleted()
         {
             var phone = SignedIn(out var user);
             Add(phone, "Tournament", "type editName Worlds", "type editResult Gold");
@@ -166,7 +166,7 @@ namespace rentazo.Tests
         }
 
         [Fact]
-        public void J11TrainingNoteIsAddedListedEditedInTheNotesEditorAndDeleted()
+        public void TrainingNoteIsAddedListedEditedInTheNotesEditorAndDeleted()
         {
             var phone = SignedIn(out var user);
             Add(phone, "Training Note", "type editSubject Drills");
@@ -187,7 +187,7 @@ namespace rentazo.Tests
         }
 
         [Fact]
-        public void J12TeamAndItsMemberAreAddedListedEditedAndDeleted()
+        public void TeamAndItsMemberAreAddedListedEditedAndDeleted()
         {
             var phone = SignedIn(out var user);
             Add(phone, "Team", "type editName Lions");
@@ -208,7 +208,7 @@ namespace rentazo.Tests
         }
 
         [Fact]
-        public void J13AttendanceAndBeltPromotionOfAMemberAreAddedListedEditedAndDeleted()
+        public void AttendanceAndBeltPromotionOfAMemberAreAddedListedEditedAndDeleted()
         {
             var phone = SignedIn(out var user);
             Add(phone, "Team", "type editName Lions");

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace rentazo.Tests
 {
-    /// <summary>J5 home tiles, J16 shop and links, J17 share, J18 theme; tile status colours and the media cleanup on home.</summary>
+    /// <summary>Home tiles, shop and links, share, theme; tile status colours and the media cleanup on home.</summary>
     public class HomeTests
     {
         /// <summary>Adds an entry from the Add sheet, answering each field (picker index, date or text); leaving the page saves it.</summary>

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace rentazo.Tests
 {
-    /// <summary>J14 media: taken on an entry's page or from the Add sheet, listed, viewed, selected, saved and deleted.</summary>
+    /// <summary>Media: taken on an entry's page or from the Add sheet, listed, viewed, selected, saved and deleted.</summary>
     public class MediaTests
     {
         /// <summary>Whether the user's file is on S3, waiting (up to 5 s) for the expected answer.</summary>

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace rentazo.Tests
 {
-    /// <summary>J15 settings: kept and uploaded, version, rate app, logout and delete account.</summary>
+    /// <summary>Settings: kept and uploaded, version, rate app, logout and delete account.</summary>
     public class SettingsTests
     {
         static (int, int, bool) Kept()

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace rentazo.Tests
 {
-    /// <summary>J19 sync, and the data rules the jobs rest on.</summary>
+    /// <summary>Sync, and the data rules the app rests on.</summary>
     public class SyncTests
     {
         [Fact]

@@ -1,5 +1,5 @@
 // Stand-in for the phone a user holds: starts the app's MainLauncher activity as Android does, turns
-// the launcher's text commands (shared/DESIGN.md) into the user's taps, typing and answers, and
+// the launcher's text commands (README.md) into the user's taps, typing and answers, and
 // describes the screen. The launcher and the tests drive the same object.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // The start program: Android's part (start the MainLauncher activity, run the main thread), then one
-// command a line from standard input (shared/DESIGN.md), each answered with the screen.
+// command a line from standard input (README.md), each answered with the screen.
 using System;
 
 namespace Stubs
