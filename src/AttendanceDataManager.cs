@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace rentazo.DataManager {
     public static class AttendanceDataManager {
         static readonly EntryList<Attendance> list = new EntryList<Attendance>("attendances.json",
-            () => searchFiler, attendance => new string[0],
+            () => searchFilter, attendance => new string[0],
             () => MediaDataManager.ActiveTeamMember?.Attendance, "teammembers.json");
 
         public static List<Attendance> ListItems {
@@ -12,7 +12,7 @@ namespace rentazo.DataManager {
             set => list.Items = value;
         }
 
-        public static string searchFiler = "";
+        public static string searchFilter = "";
 
         /// <summary>
         /// Attendances of the active team member (all when no member is active).

@@ -15,7 +15,7 @@ namespace rentazo
 
         protected override IEnumerable<Attendance> GetEntries(string filter)
         {
-            DataManager.AttendanceDataManager.searchFiler = filter;
+            DataManager.AttendanceDataManager.searchFilter = filter;
             return DataManager.AttendanceDataManager.GetListItems();
         }
 

@@ -4,14 +4,14 @@ using System.Threading.Tasks;
 namespace rentazo.DataManager {
     public static class BeltDataManager {
         static readonly EntryList<Belt> list = new EntryList<Belt>("belts.json",
-            () => searchFiler, belt => new[] { belt.Color, belt.Stripe });
+            () => searchFilter, belt => new[] { belt.Color, belt.Stripe });
 
         public static List<Belt> ListItems {
             get => list.Items;
             set => list.Items = value;
         }
 
-        public static string searchFiler = "";
+        public static string searchFilter = "";
 
         public static List<Belt> GetListItems() => list.Get();
         public static Belt GetLatestListItem() => list.GetLatest();

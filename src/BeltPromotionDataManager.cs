@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace rentazo.DataManager {
     public static class BeltPromotionDataManager {
         static readonly EntryList<BeltPromotion> list = new EntryList<BeltPromotion>("beltpromotions.json",
-            () => searchFiler, beltPromotion => new string[0],
+            () => searchFilter, beltPromotion => new string[0],
             () => MediaDataManager.ActiveTeamMember?.BeltPromotion, "teammembers.json");
 
         public static List<BeltPromotion> ListItems {
@@ -12,7 +12,7 @@ namespace rentazo.DataManager {
             set => list.Items = value;
         }
 
-        public static string searchFiler = "";
+        public static string searchFilter = "";
 
         /// <summary>
         /// Belt promotions of the active team member (all when no member is active).

@@ -15,7 +15,7 @@ namespace rentazo
 
         protected override IEnumerable<BeltPromotion> GetEntries(string filter)
         {
-            DataManager.BeltPromotionDataManager.searchFiler = filter;
+            DataManager.BeltPromotionDataManager.searchFilter = filter;
             return DataManager.BeltPromotionDataManager.GetListItems();
         }
 

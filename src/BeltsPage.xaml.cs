@@ -15,7 +15,7 @@ namespace rentazo
 
         protected override IEnumerable<Belt> GetEntries(string filter)
         {
-            DataManager.BeltDataManager.searchFiler = filter;
+            DataManager.BeltDataManager.searchFilter = filter;
             return DataManager.BeltDataManager.GetListItems();
         }
 

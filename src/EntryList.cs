@@ -20,7 +20,7 @@ namespace rentazo
         readonly string parentFileName;
         List<T> items = new List<T>();
 
-        /// <param name="filter">the manager's searchFiler</param>
+        /// <param name="filter">the manager's searchFilter</param>
         /// <param name="texts">the text fields the filter searches besides Notes</param>
         public EntryList(string fileName, Func<string> filter, Func<T, string[]> texts,
             Func<List<int>> parentIDs = null, string parentFileName = null)

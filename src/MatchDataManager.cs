@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace rentazo.DataManager {
     public static class MatchDataManager {
         static readonly EntryList<Match> list = new EntryList<Match>("matches.json",
-            () => searchFiler, match => new[] { match.Result },
+            () => searchFilter, match => new[] { match.Result },
             () => MediaDataManager.ActiveTournament?.Match, "tournaments.json");
 
         public static List<Match> ListItems {
@@ -12,7 +12,7 @@ namespace rentazo.DataManager {
             set => list.Items = value;
         }
 
-        public static string searchFiler = "";
+        public static string searchFilter = "";
 
         /// <summary>
         /// Matches of the active tournament (all when no tournament is active).

@@ -15,7 +15,7 @@ namespace rentazo
 
         protected override IEnumerable<Match> GetEntries(string filter)
         {
-            DataManager.MatchDataManager.searchFiler = filter;
+            DataManager.MatchDataManager.searchFilter = filter;
             return DataManager.MatchDataManager.GetListItems();
         }
 

@@ -202,18 +202,18 @@ namespace rentazo {
         public static void ResetActiveObjectsAndFilters() {
             ResetActiveObjects();
 
-            TechniqueDataManager.searchFiler = "";
-            RollDataManager.searchFiler = "";
-            RollSubmissionDataManager.searchFiler = "";
-            BeltDataManager.searchFiler = "";
-            SeminarDataManager.searchFiler = "";
-            TournamentDataManager.searchFiler = "";
-            MatchDataManager.searchFiler = "";
-            NoteDataManager.searchFiler = "";
-            TeamDataManager.searchFiler = "";
-            TeamMemberDataManager.searchFiler = "";
-            AttendanceDataManager.searchFiler = "";
-            BeltPromotionDataManager.searchFiler = "";
+            TechniqueDataManager.searchFilter = "";
+            RollDataManager.searchFilter = "";
+            RollSubmissionDataManager.searchFilter = "";
+            BeltDataManager.searchFilter = "";
+            SeminarDataManager.searchFilter = "";
+            TournamentDataManager.searchFilter = "";
+            MatchDataManager.searchFilter = "";
+            NoteDataManager.searchFilter = "";
+            TeamDataManager.searchFilter = "";
+            TeamMemberDataManager.searchFilter = "";
+            AttendanceDataManager.searchFilter = "";
+            BeltPromotionDataManager.searchFilter = "";
         }
     }
 }

@@ -4,14 +4,14 @@ using System.Threading.Tasks;
 namespace rentazo {
     public static class NoteDataManager {
         static readonly EntryList<Note> list = new EntryList<Note>("notes.json",
-            () => searchFiler, note => new[] { note.Subject });
+            () => searchFilter, note => new[] { note.Subject });
 
         public static List<Note> Notes {
             get => list.Items;
             set => list.Items = value;
         }
 
-        public static string searchFiler = "";
+        public static string searchFilter = "";
 
         public static List<Note> GetNotes() => list.Get();
         public static Note GetLatestNote() => list.GetLatest();

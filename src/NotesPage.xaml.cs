@@ -15,7 +15,7 @@ namespace rentazo
 
         protected override IEnumerable<Note> GetEntries(string filter)
         {
-            NoteDataManager.searchFiler = filter;
+            NoteDataManager.searchFilter = filter;
             return NoteDataManager.GetNotes();
         }
 

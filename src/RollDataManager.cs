@@ -4,14 +4,14 @@ using System.Threading.Tasks;
 namespace rentazo {
     public static class RollDataManager {
         static readonly EntryList<Roll> list = new EntryList<Roll>("rolls.json",
-            () => searchFiler, roll => new[] { roll.RolledWith });
+            () => searchFilter, roll => new[] { roll.RolledWith });
 
         public static List<Roll> Rolls {
             get => list.Items;
             set => list.Items = value;
         }
 
-        public static string searchFiler = "";
+        public static string searchFilter = "";
 
         public static List<Roll> GetRolls() => list.Get();
         public static Roll GetLatestRoll() => list.GetLatest();

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace rentazo {
     public static class RollSubmissionDataManager {
         static readonly EntryList<RollSubmission> list = new EntryList<RollSubmission>("rollsubmissions.json",
-            () => searchFiler, rollSubmission => new[] { rollSubmission.Submission, rollSubmission.WhoSubmitted },
+            () => searchFilter, rollSubmission => new[] { rollSubmission.Submission, rollSubmission.WhoSubmitted },
             () => MediaDataManager.ActiveRoll?.RollSubmission, "rolls.json");
 
         public static List<RollSubmission> RollSubmissions {
@@ -12,7 +12,7 @@ namespace rentazo {
             set => list.Items = value;
         }
 
-        public static string searchFiler = "";
+        public static string searchFilter = "";
 
         /// <summary>
         /// Submissions of the active roll (all when no roll is active).

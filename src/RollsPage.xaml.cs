@@ -15,7 +15,7 @@ namespace rentazo
 
         protected override IEnumerable<Roll> GetEntries(string filter)
         {
-            RollDataManager.searchFiler = filter;
+            RollDataManager.searchFilter = filter;
             return RollDataManager.GetRolls();
         }
 

@@ -4,14 +4,14 @@ using System.Threading.Tasks;
 namespace rentazo {
     public static class SeminarDataManager {
         static readonly EntryList<Seminar> list = new EntryList<Seminar>("seminars.json",
-            () => searchFiler, seminar => new[] { seminar.Subject });
+            () => searchFilter, seminar => new[] { seminar.Subject });
 
         public static List<Seminar> Seminars {
             get => list.Items;
             set => list.Items = value;
         }
 
-        public static string searchFiler = "";
+        public static string searchFilter = "";
 
         public static List<Seminar> GetSeminars() => list.Get();
         public static Seminar GetLatestSeminar() => list.GetLatest();

@@ -15,7 +15,7 @@ namespace rentazo
 
         protected override IEnumerable<Seminar> GetEntries(string filter)
         {
-            SeminarDataManager.searchFiler = filter;
+            SeminarDataManager.searchFilter = filter;
             return SeminarDataManager.GetSeminars();
         }
 

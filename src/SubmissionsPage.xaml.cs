@@ -15,7 +15,7 @@ namespace rentazo
 
         protected override IEnumerable<RollSubmission> GetEntries(string filter)
         {
-            RollSubmissionDataManager.searchFiler = filter;
+            RollSubmissionDataManager.searchFilter = filter;
             return RollSubmissionDataManager.GetRollSubmissions();
         }
 

@@ -4,14 +4,14 @@ using System.Threading.Tasks;
 namespace rentazo.DataManager {
     public static class TeamDataManager {
         static readonly EntryList<Team> list = new EntryList<Team>("teams.json",
-            () => searchFiler, team => new[] { team.Name });
+            () => searchFilter, team => new[] { team.Name });
 
         public static List<Team> ListItems {
             get => list.Items;
             set => list.Items = value;
         }
 
-        public static string searchFiler = "";
+        public static string searchFilter = "";
 
         public static List<Team> GetListItems() => list.Get();
         public static Team GetLatestListItem() => list.GetLatest();

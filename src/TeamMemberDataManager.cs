@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace rentazo.DataManager {
     public static class TeamMemberDataManager {
         static readonly EntryList<TeamMember> list = new EntryList<TeamMember>("teammembers.json",
-            () => searchFiler, teamMember => new[] { teamMember.FirstName, teamMember.LastName },
+            () => searchFilter, teamMember => new[] { teamMember.FirstName, teamMember.LastName },
             () => MediaDataManager.ActiveTeam?.TeamMember, "teams.json");
 
         public static List<TeamMember> ListItems {
@@ -12,7 +12,7 @@ namespace rentazo.DataManager {
             set => list.Items = value;
         }
 
-        public static string searchFiler = "";
+        public static string searchFilter = "";
 
         /// <summary>
         /// Members of the active team (all when no team is active).

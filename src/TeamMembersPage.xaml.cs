@@ -15,7 +15,7 @@ namespace rentazo
 
         protected override IEnumerable<TeamMember> GetEntries(string filter)
         {
-            DataManager.TeamMemberDataManager.searchFiler = filter;
+            DataManager.TeamMemberDataManager.searchFilter = filter;
             return DataManager.TeamMemberDataManager.GetListItems();
         }
 

@@ -15,7 +15,7 @@ namespace rentazo
 
         protected override IEnumerable<Team> GetEntries(string filter)
         {
-            DataManager.TeamDataManager.searchFiler = filter;
+            DataManager.TeamDataManager.searchFilter = filter;
             return DataManager.TeamDataManager.GetListItems();
         }
 

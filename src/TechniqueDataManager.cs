@@ -4,14 +4,14 @@ using System.Threading.Tasks;
 namespace rentazo {
     public static class TechniqueDataManager {
         static readonly EntryList<Technique> list = new EntryList<Technique>("techniques.json",
-            () => searchFiler, technique => new[] { technique.Name });
+            () => searchFilter, technique => new[] { technique.Name });
 
         public static List<Technique> Techniques {
             get => list.Items;
             set => list.Items = value;
         }
 
-        public static string searchFiler = "";
+        public static string searchFilter = "";
 
         public static List<Technique> GetTechniques() => list.Get();
         public static Technique GetLatestTechnique() => list.GetLatest();

@@ -15,7 +15,7 @@ namespace rentazo
 
         protected override IEnumerable<Technique> GetEntries(string filter)
         {
-            TechniqueDataManager.searchFiler = filter;
+            TechniqueDataManager.searchFilter = filter;
             return TechniqueDataManager.GetTechniques();
         }
 

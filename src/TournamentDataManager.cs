@@ -11,7 +11,7 @@ namespace rentazo {
             set => tournaments = value;
         }
 
-        public static string searchFiler = "";
+        public static string searchFilter = "";
 
         /// <summary>
         /// Orders by date. The one-day offset appears on both sides and cancels, so it only breaks
@@ -25,9 +25,9 @@ namespace rentazo {
             foreach (Tournament tournament in tournaments) {
                 // This is a case-insensitive substring match on name, notes or result, so the
                 // default empty filter keeps every tournament.
-                if (tournament.Name.ToLower().Contains(searchFiler.ToLower()) ||
-                    tournament.Notes.ToLower().Contains(searchFiler.ToLower()) ||
-                    tournament.Result.ToLower().Contains(searchFiler.ToLower()) ) {
+                if (tournament.Name.ToLower().Contains(searchFilter.ToLower()) ||
+                    tournament.Notes.ToLower().Contains(searchFilter.ToLower()) ||
+                    tournament.Result.ToLower().Contains(searchFilter.ToLower()) ) {
                     m_Tournaments.Add(tournament);
                 }
             }

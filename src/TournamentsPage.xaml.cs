@@ -15,7 +15,7 @@ namespace rentazo
 
         protected override IEnumerable<Tournament> GetEntries(string filter)
         {
-            TournamentDataManager.searchFiler = filter;
+            TournamentDataManager.searchFilter = filter;
             return TournamentDataManager.GetTournaments();
         }
 

@@ -77,7 +77,7 @@ namespace rentazo.Tests
                 Assert.Same(older, TechniqueDataManager.GetNext(sameDayLow, true));
                 Assert.Same(sameDayLow, TechniqueDataManager.GetNext(older, false));
 
-                TechniqueDataManager.searchFiler = "GUARD";
+                TechniqueDataManager.searchFilter = "GUARD";
                 Assert.Equal(new[] { sameDayLow }, TechniqueDataManager.GetTechniques());
                 MediaDataManager.ResetActiveObjectsAndFilters();
                 Assert.Equal(3, TechniqueDataManager.GetTechniques().Count);
