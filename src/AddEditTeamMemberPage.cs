@@ -166,10 +166,10 @@ namespace rentazo
 			// Saving comes first because LoadTeamMember replaces the bound copy.
 			SaveTeamMember();
 
-			TeamMember match = DataManager.TeamMemberDataManager.GetNext(teamMember, next);
-			LoadTeamMember(match);
+			TeamMember nextTeamMember = DataManager.TeamMemberDataManager.GetNext(teamMember, next);
+			LoadTeamMember(nextTeamMember);
 
-			MediaDataManager.SetActiveTeamMember(match);
+			MediaDataManager.SetActiveTeamMember(nextTeamMember);
 
 			BottomToolbar.BtnOneTextPropertyChanged(bottomToolbar, "", $"Attend ({DataManager.AttendanceDataManager.GetListItems().Count})");
 			BottomToolbar.BtnTwoTextPropertyChanged(bottomToolbar, "", $"Promote ({DataManager.BeltPromotionDataManager.GetListItems().Count})");

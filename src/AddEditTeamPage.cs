@@ -149,12 +149,12 @@ namespace rentazo
 			// Saving comes first because LoadTeam replaces the bound copy.
 			SaveTeam();
 
-			Team match = DataManager.TeamDataManager.GetNext(team, next);
-			LoadTeam(match);
+			Team nextTeam = DataManager.TeamDataManager.GetNext(team, next);
+			LoadTeam(nextTeam);
 
 			// The active team is set before the media count is refreshed, so the count follows the
 			// new team.
-			MediaDataManager.SetActiveTeam(match);
+			MediaDataManager.SetActiveTeam(nextTeam);
 
 			BottomToolbar.BtnTwoTextPropertyChanged(bottomToolbar, "", $"Media ({MediaDataManager.GetMediaIDs().Count})");
 			BottomToolbar.BtnThreeTextPropertyChanged(bottomToolbar, "", $"Members ({DataManager.TeamMemberDataManager.GetListItems().Count})");

@@ -18,14 +18,14 @@ namespace rentazo
 
 		public static byte[] EncryptAes(string data, string password, byte[] salt)
 		{
-			var symetricKey = CreateDerivedKey(password, salt);
-			var key = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm(SymmetricAlgorithm.AesCbcPkcs7).CreateSymmetricKey(symetricKey);
+			var symmetricKey = CreateDerivedKey(password, salt);
+			var key = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm(SymmetricAlgorithm.AesCbcPkcs7).CreateSymmetricKey(symmetricKey);
 			return WinRTCrypto.CryptographicEngine.Encrypt(key, Encoding.UTF8.GetBytes(data));
 		}
 		public static string DecryptAes(byte[] data, string password, byte[] salt)
 		{
-			var symetricKey = CreateDerivedKey(password, salt);
-			var key = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm(SymmetricAlgorithm.AesCbcPkcs7).CreateSymmetricKey(symetricKey);
+			var symmetricKey = CreateDerivedKey(password, salt);
+			var key = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm(SymmetricAlgorithm.AesCbcPkcs7).CreateSymmetricKey(symmetricKey);
 			var plainText = WinRTCrypto.CryptographicEngine.Decrypt(key, data);
 			return Encoding.UTF8.GetString(plainText,0, plainText.Length);
 		}

@@ -84,9 +84,9 @@ namespace rentazo
 			}
 			using (var givenStream = File.Open(filePath, FileMode.Open, FileAccess.Read))
 			{
-				using (var streamWriter = new StreamReader(givenStream))
+				using (var streamReader = new StreamReader(givenStream))
 				{
-					text = streamWriter.ReadToEnd();
+					text = streamReader.ReadToEnd();
 				}
 			}
 

@@ -47,11 +47,11 @@ namespace rentazo
             editDate.BindingContext = editFirstName.BindingContext = editLastName.BindingContext = this.teamMember;
             
             //List
-            List<string> ref_team = GetTeamSource();
-            editTeam.ItemsSource = ref_team;
+            List<string> teamNames = GetTeamSource();
+            editTeam.ItemsSource = teamNames;
 
             //set index of picker
-            if (ref_team.Count > 0)
+            if (teamNames.Count > 0)
             {
                 // Set to default,first time
                 editTeam.SelectedIndex = 0;

@@ -137,9 +137,9 @@ namespace rentazo
                 return;
             }
 
-            var localUploadedImageFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), fileName + ++jsonUploadCounter);
+            var localDataFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), fileName + ++jsonUploadCounter);
 
-            using (var fs = File.Open(localUploadedImageFilePath, FileMode.Create, FileAccess.Write))
+            using (var fs = File.Open(localDataFilePath, FileMode.Create, FileAccess.Write))
             {
                 using (var bw = new BinaryWriter(fs))
                 {
@@ -160,7 +160,7 @@ namespace rentazo
                 await s3Client.PutObjectAsync(new PutObjectRequest()
                 {
                     BucketName = "mybjjnotes".ToLowerInvariant(), //needed to make request successful
-                    FilePath = localUploadedImageFilePath,
+                    FilePath = localDataFilePath,
                     Key = Path.Combine(Constants.USER_FOLDER, fileName)
                 });
             }
@@ -172,7 +172,7 @@ namespace rentazo
                 uploadLock.Release();
             }
 
-            File.Delete(localUploadedImageFilePath);
+            File.Delete(localDataFilePath);
 
             MessagingCenter.Send<Page, bool>(Application.Current.MainPage, "SetSyncIndicator", (--activeSyncCounter) > 0);
         }

@@ -147,21 +147,21 @@ namespace rentazo
 		private string GetTournamentResult(Tournament lastTournament)
 		{
 			var result = "";
-			var count = 0;
-			var items = 0;
+			var wins = 0;
+			var matches = 0;
 			foreach (var matchID in lastTournament.Match)
 			{
-				items++;
+				matches++;
 				var match = MatchDataManager.GetMatch(matchID);
 				if (match != null)
 				{
 					if (match.Result == "Win")
 					{
-						count++;
+						wins++;
 					}
 				}
 			}
-			result += $"({count}/{items})";
+			result += $"({wins}/{matches})";
 			return result;
 		}
 
