@@ -529,9 +529,7 @@ namespace rentazo
         {
             LoginManager.RemoveLoginButton();
 
-            string msg = "https://www.grapplinglog.example";
-
-            OpenWebSite(msg);
+            OpenWebSite("https://www.grapplinglog.example");
         }
 
 
@@ -564,9 +562,9 @@ namespace rentazo
         /// </summary>
         bool LoginOrRegister()
         {
-            string msg = LoginManager.GetUserName();
+            string userName = LoginManager.GetUserName();
 
-            if (string.IsNullOrEmpty(msg))
+            if (string.IsNullOrEmpty(userName))
             {
                 // App subscribes to LoginScreen itself and answers with OnClickLogin. That sends a
                 // differently named message, so the two do not loop.
@@ -767,7 +765,6 @@ namespace rentazo
             // cancels.
             MessagingCenter.Send(MainPage, "SetMediaMode", true); //in add media mode
 
-            bool action = true;
             string result = await MainPage.DisplayActionSheet("Take Picture or Video?", "Cancel", null, "Picture", "Video");
 
             if (result == "Cancel")
@@ -775,7 +772,7 @@ namespace rentazo
 
             // Any answer other than Cancel or Picture counts as video. The message arg is true for
             // picture and false otherwise.
-            action = result == "Picture";
+            bool action = result == "Picture";
 
             MessagingCenter.Send(MainPage, "OnClickAddMedia", action);  //true for picture, false for video
         }
@@ -1832,9 +1829,7 @@ namespace rentazo
         {
             Resources.TryGetValue("EditBackgroundColor", out var colorObj);
 
-            Color color = (Color)colorObj;
-
-            return color; //return color so its not transparent
+            return (Color)colorObj; //return color so its not transparent
         }
     }
 }

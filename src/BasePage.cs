@@ -111,8 +111,7 @@ namespace rentazo
         public virtual void SetNotes(object sender, System.EventArgs e)
         {
             Application app = Application.Current;
-            var app2 = (App)app;
-            app2.GenericSetEditModeCommand(sender, e);
+            ((App)app).GenericSetEditModeCommand(sender, e);
             // The editor page binds to the tapped Editor itself, so edits go to the same control.
             var notesView = new NotesEditor
             {

@@ -155,7 +155,7 @@ namespace rentazo
 					{
 						var sendRequest = new Amazon.SimpleEmail.Model.SendEmailRequest
 						{
-							Source = "support@trainingjournal.example",
+							Source = Constants.EMAILADDRESS,
 							Destination = new Amazon.SimpleEmail.Model.Destination
 							{
 								ToAddresses =

@@ -12,9 +12,9 @@ namespace rentazo
         {
             InitializeComponent();
 
-            TapGestureRecognizer TapGestureRecognizer = new TapGestureRecognizer();
-            TapGestureRecognizer.Tapped += HyperLinkCommand;
-            lblLink.GestureRecognizers.Add(TapGestureRecognizer);
+            var tapGestureRecognizer = new TapGestureRecognizer();
+            tapGestureRecognizer.Tapped += HyperLinkCommand;
+            lblLink.GestureRecognizers.Add(tapGestureRecognizer);
         }
 
         public void SetupHyperlink(string notes, bool isEditMode)
@@ -25,12 +25,12 @@ namespace rentazo
 
             if (!isEditMode)
             {
-                var match = new Regex(@"\b(?<![@.,%&#-])(?<protocol>\w{2,10}:\/\/)?((?:[a-zA-z0-9@]|\&\#\d{1,5};)[.-]?)+(\.([a-z]{2,15})|(?(protocol)(?:\:\d{1,6})|(?!)))\b(?![@])(\/)?(?:([\w\d\?\-=#:%@&.;])+(?:\/(?:([\w\d\?\-=#:%@&;.])+))*)?(?<![.,?!-])", RegexOptions.IgnoreCase | RegexOptions.Compiled)
+                var matches = new Regex(@"\b(?<![@.,%&#-])(?<protocol>\w{2,10}:\/\/)?((?:[a-zA-z0-9@]|\&\#\d{1,5};)[.-]?)+(\.([a-z]{2,15})|(?(protocol)(?:\:\d{1,6})|(?!)))\b(?![@])(\/)?(?:([\w\d\?\-=#:%@&.;])+(?:\/(?:([\w\d\?\-=#:%@&;.])+))*)?(?<![.,?!-])", RegexOptions.IgnoreCase | RegexOptions.Compiled)
                     .Matches(notes);
 
                 // Only the first match that parses as a URI becomes the link; later matches are
                 // ignored.
-                foreach (System.Text.RegularExpressions.Match m in match)
+                foreach (System.Text.RegularExpressions.Match m in matches)
                 {
                     if (IsValidUri(m.Value, out Uri validUri))
                     {
@@ -67,7 +67,7 @@ namespace rentazo
                 }
 
                 //let's the main page know we are showing some media and to use the alternative backbutton method
-                MessagingCenter.Send((Page)((App)Application.Current).MainPage, "SetMediaMode", true);
+                MessagingCenter.Send(Application.Current.MainPage, "SetMediaMode", true);
                 ((App)Application.Current).OpenWebSite(validUri.AbsoluteUri);
             }
         }

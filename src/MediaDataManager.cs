@@ -25,7 +25,7 @@ namespace rentazo {
         public static Team ActiveTeam => activeEntry as Team;
         public static TeamMember ActiveTeamMember => activeTeamMember;
 
-        static MediaEntry ActiveMediaEntry => (MediaEntry)activeTeamMember ?? activeEntry;
+        static MediaEntry ActiveMediaEntry => activeTeamMember ?? activeEntry;
 
         static string PersonalFolder => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 

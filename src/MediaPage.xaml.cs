@@ -164,8 +164,7 @@ namespace rentazo
         }
         else
         {
-          MediaPageModel.ItemModel model = MediaPageModel.NewItemModelFromMedia (arg.media);
-          arg.listItems.Add (model);
+          arg.listItems.Add (MediaPageModel.NewItemModelFromMedia (arg.media));
         }
       }
       else
@@ -177,8 +176,7 @@ namespace rentazo
           item.Selected = arg.selectAll ? 0.3 : 1;
           if (arg.selectAll)
           {
-            Media thisMedia = MediaDataManager.GetMedia(item.MediaID);
-            selectedMedia.Add(thisMedia);
+            selectedMedia.Add(MediaDataManager.GetMedia(item.MediaID));
           }
         }
       }
@@ -355,11 +353,11 @@ namespace rentazo
       int numSelected = selectedMedia.Count;
       foreach (var item in selectedMedia)
       {
-        // Type 0 is taken as a photo (.jpg), any other type as a video (.mp4); the names depend
+        // A picture is saved as a photo (.jpg), any other type as a video (.mp4); the names depend
         // only on the media ID.
         string jpgName = string.Format ("norrotec_{0}.jpg", item.ID);
         string mp4Name = string.Format ("norrotec_{0}.mp4", item.ID);
-        ((rentazo.Droid.MainActivity)rentazo.Droid.MainActivity.Instance).SaveMedia(item.Type == 0 ? jpgName : mp4Name);
+        rentazo.Droid.MainActivity.Instance.SaveMedia(item.Type == MediaType.Picture ? jpgName : mp4Name);
       }
 
       Device.BeginInvokeOnMainThread (() =>

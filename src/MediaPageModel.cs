@@ -43,14 +43,14 @@ namespace rentazo
       // Video thumbnails are regenerated and overwritten on every call, next to the video as .png.
       // If the video file is missing, ImageUrl stays empty.
       string filename = System.IO.Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), media.Source);
-      string filenameJpg = "";
+      string thumbnailPath = "";
 
       if (media.Type == MediaType.Video)
       {
         if (File.Exists (filename))
         {
-          filenameJpg = filename.Remove (filename.Length - 3);
-          filenameJpg = filenameJpg + "png";
+          thumbnailPath = filename.Remove (filename.Length - 3);
+          thumbnailPath = thumbnailPath + "png";
 
           using (var stream = new MemoryStream())
           {
@@ -61,7 +61,7 @@ namespace rentazo
               stream.Seek (0, SeekOrigin.Begin);
             }
 
-            using (var fileStream = new FileStream (filenameJpg, FileMode.Create))
+            using (var fileStream = new FileStream (thumbnailPath, FileMode.Create))
             {
               stream.CopyTo (fileStream);
               // The rewind after copying has no effect, because the stream is disposed right
@@ -72,14 +72,12 @@ namespace rentazo
         }
       }
 
-      ItemModel item = new ItemModel {
+      return new ItemModel {
         Selected = 1,
         MediaID = media.ID,
-        ImageUrl = media.Type == MediaType.Video ? filenameJpg : filename,
+        ImageUrl = media.Type == MediaType.Video ? thumbnailPath : filename,
         Duration = media.Type == MediaType.Video ? media.VideoDuration : ""
       };
-
-      return item;
     }
 
     #endregion
@@ -139,8 +137,7 @@ namespace rentazo
       List<Media> medias = MediaDataManager.GetMedias (mediaIDs);
       foreach (Media item in medias)
       {
-        ItemModel thisItem = NewItemModelFromMedia (item);
-        partList.Add (thisItem);
+        partList.Add (NewItemModelFromMedia (item));
       }
 
       // Items is replaced as a whole, which fires a single change for the new list.

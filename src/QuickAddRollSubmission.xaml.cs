@@ -35,16 +35,15 @@ namespace rentazo
         }
         List<string> GetRollSource()
         {
-            List<Roll> souces = RollDataManager.Rolls;
+            List<Roll> sources = RollDataManager.Rolls;
             List<string> result = new List<string>();
 
-            foreach (Roll souce in souces)
+            foreach (Roll source in sources)
             {
                 // Must match the format RollDataManager.GetRollBySelection expects, since the
                 // picker text is the only key used to find the roll again, e.g. "Alex, 3/14/2021"
                 // under a US culture.
-                string str = string.Format("{0}, {1:d}", souce.RolledWith, souce.Date);
-                result.Add(str);
+                result.Add(string.Format("{0}, {1:d}", source.RolledWith, source.Date));
             }
             return result;
         }

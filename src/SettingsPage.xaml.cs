@@ -118,14 +118,14 @@ namespace rentazo
 
             // These messages go out after logout so every list page reloads empty instead of
             // keeping the old user's items.
-            MessagingCenter.Send<Page, Technique>(this, "UpdateTechnique", (Technique)null);
-            MessagingCenter.Send<Page, Roll>(this, "UpdateRoll", (Roll)null);
-            MessagingCenter.Send<Page, Belt>(this, "UpdateBelt", (Belt)null);
-            MessagingCenter.Send<Page, Seminar>(this, "UpdateSeminar", (Seminar)null);
-            MessagingCenter.Send<Page, Tournament>(this, "UpdateTournament", (Tournament)null);
-            MessagingCenter.Send<Page, Note>(this, "UpdateNote", (Note)null);
-            MessagingCenter.Send<Page, Team>(this, "UpdateTeam", (Team)null);
-            MessagingCenter.Send<Page, Media>(this, "UpdateMedia", (Media)null);
+            MessagingCenter.Send<Page, Technique>(this, "UpdateTechnique", null);
+            MessagingCenter.Send<Page, Roll>(this, "UpdateRoll", null);
+            MessagingCenter.Send<Page, Belt>(this, "UpdateBelt", null);
+            MessagingCenter.Send<Page, Seminar>(this, "UpdateSeminar", null);
+            MessagingCenter.Send<Page, Tournament>(this, "UpdateTournament", null);
+            MessagingCenter.Send<Page, Note>(this, "UpdateNote", null);
+            MessagingCenter.Send<Page, Team>(this, "UpdateTeam", null);
+            MessagingCenter.Send<Page, Media>(this, "UpdateMedia", null);
 
             Application.Current.MainPage.Navigation.PopAsync();
         }
@@ -146,14 +146,14 @@ namespace rentazo
             await LoginManager.DeleteData();
             await LoginManager.DeleteAccount();
 
-            MessagingCenter.Send<Page, Technique>(this, "UpdateTechnique", (Technique)null);
-            MessagingCenter.Send<Page, Roll>(this, "UpdateRoll", (Roll)null);
-            MessagingCenter.Send<Page, Belt>(this, "UpdateBelt", (Belt)null);
-            MessagingCenter.Send<Page, Seminar>(this, "UpdateSeminar", (Seminar)null);
-            MessagingCenter.Send<Page, Tournament>(this, "UpdateTournament", (Tournament)null);
-            MessagingCenter.Send<Page, Note>(this, "UpdateNote", (Note)null);
-            MessagingCenter.Send<Page, Team>(this, "UpdateTeam", (Team)null);
-            MessagingCenter.Send<Page, Media>(this, "UpdateMedia", (Media)null);
+            MessagingCenter.Send<Page, Technique>(this, "UpdateTechnique", null);
+            MessagingCenter.Send<Page, Roll>(this, "UpdateRoll", null);
+            MessagingCenter.Send<Page, Belt>(this, "UpdateBelt", null);
+            MessagingCenter.Send<Page, Seminar>(this, "UpdateSeminar", null);
+            MessagingCenter.Send<Page, Tournament>(this, "UpdateTournament", null);
+            MessagingCenter.Send<Page, Note>(this, "UpdateNote", null);
+            MessagingCenter.Send<Page, Team>(this, "UpdateTeam", null);
+            MessagingCenter.Send<Page, Media>(this, "UpdateMedia", null);
 
             Application.Current.MainPage.Navigation.PopAsync();
         }

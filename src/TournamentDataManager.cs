@@ -83,10 +83,9 @@ namespace rentazo {
             if (tournaments.Count == 0)
                 return new Tournament();
 
-            // This aliases the stored list, so the stored list is itself sorted in place.
-            List<Tournament> tournaments1 = tournaments;
-            tournaments1.Sort(Sort);
-            return tournaments1[tournaments1.Count - 1];
+            // The stored list is itself sorted in place.
+            tournaments.Sort(Sort);
+            return tournaments[tournaments.Count - 1];
         }
 
         public static Tournament GetTournamentBySelection(string tournamentName) {

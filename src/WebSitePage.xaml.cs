@@ -78,7 +78,7 @@ namespace rentazo
             base.OnDisappearing();
             MessagingCenter.Unsubscribe<Page, string>(this, "SetBrowser");
             // Tells the main page to leave media mode when this browser closes.
-            MessagingCenter.Send(((App)Application.Current).MainPage, "SetMediaMode", false);
+            MessagingCenter.Send(Application.Current.MainPage, "SetMediaMode", false);
         }
     }
 }

@@ -24,12 +24,12 @@ namespace rentazo
     {
       // Decoded at most 1024x1024 and re-encoded as JPEG so the zoom view holds a bounded bitmap.
       // Each load gets a new stream over the JPEG bytes.
-      Bitmap testBitmap = BitmapHelpers.LoadAndResizeBitmap (source, 1024, 1024);
-      Stream stream = new MemoryStream();
-      testBitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
-      testBitmap.Recycle();
+      Bitmap bitmap = BitmapHelpers.LoadAndResizeBitmap (source, 1024, 1024);
+      MemoryStream stream = new MemoryStream();
+      bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
+      bitmap.Recycle();
       stream.Seek (0, SeekOrigin.Begin);
-      var imageSource = ImageSource.FromStream(() => new MemoryStream(((MemoryStream)stream).ToArray()));
+      var imageSource = ImageSource.FromStream(() => new MemoryStream(stream.ToArray()));
       Device.BeginInvokeOnMainThread (() =>
         {
           this.Source = imageSource;
@@ -148,7 +148,7 @@ namespace rentazo
       else
       {
         AnchorX = AnchorY = 0.5;
-        Scale = 4;
+        Scale = MAX_SCALE;
       }
     }
 
@@ -251,8 +251,7 @@ namespace rentazo
             }
           }
 
-          var eScale = e.Scale;
-          eScale = Clamp(e.Scale, eScaleMin, eScaleMax);
+          var eScale = Clamp(e.Scale, eScaleMin, eScaleMax);
           // The change is relative to the current scale each event. For example, StartScale 1,
           // Scale 1 and e.Scale 1.2 give 1.2, which is then clamped to between 1 and 4.
           double current = Scale + (eScale - 1) * StartScale;

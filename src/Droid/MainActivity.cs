@@ -82,7 +82,7 @@ namespace rentazo.Droid
             TitleBarImage = FindViewById<ImageView>(Resource.Id.imgBackTitleBar);
             TitleBarImage.Visibility = Android.Views.ViewStates.Invisible;
 
-            AddSubScriptions();
+            AddSubscriptions();
 
             // The picture directory is only created once storage permission is held; otherwise
             // OnRequestPermissionsResult creates it when the grant comes back.
@@ -96,7 +96,7 @@ namespace rentazo.Droid
             }
         }
 
-        private void AddSubScriptions()
+        private void AddSubscriptions()
         {
             // The activity subscribes, as it outlives the MainPage that a theme change replaces;
             // the bool from OnClickAddMedia is true for a photo and false for a video.
@@ -312,14 +312,14 @@ namespace rentazo.Droid
                     m.Source = picName;
                     m.Type = MediaType.Video;
 
-                    var thumbnail = new MediaMetadataRetriever();
-                    thumbnail.SetDataSource(downloadspath);
+                    var retriever = new MediaMetadataRetriever();
+                    retriever.SetDataSource(downloadspath);
                     // Duration arrives as milliseconds. For 125000 ms: 125 s, 0 hours, 2 minutes,
                     // 5 seconds, stored as "2:05".
-                    var durationAsMilliseconds = Long.ParseLong(thumbnail.ExtractMetadata(MetadataKey.Duration));
-                    thumbnail.Release();
+                    var durationAsMilliseconds = Long.ParseLong(retriever.ExtractMetadata(MetadataKey.Duration));
+                    retriever.Release();
                     var durationAsSeconds = (durationAsMilliseconds / 1000);
-                    long hours = (long)durationAsSeconds / 3600;
+                    long hours = durationAsSeconds / 3600;
                     long minutes = (durationAsSeconds - (hours * 3600)) / 60;
                     long seconds = durationAsSeconds - (hours * 3600 + minutes * 60);
                     m.VideoDuration = $"{minutes}:{seconds.ToString("D2")}";
